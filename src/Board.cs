@@ -230,7 +230,7 @@ public class Board : MonoBehaviour {
             heroScale.x = 0.85f;
             heroScale.y = 0.85f;
         }
-        if (m_game.getPlayerHero(0) == Skill.wizard) {
+        if (m_game.getPlayerHero(0) == Skill.priest) {
             heroPos.x = -1.85f;
         }
         m_heroPlayer_1.transform.position = new Vector3(heroPos.x, getBoardTopInMeters() + heroPos.y, 2.0f);
@@ -245,7 +245,7 @@ public class Board : MonoBehaviour {
             heroScale.x = 0.85f;
             heroScale.y = 0.85f;
         }
-        if (m_game.getPlayerHero(1) == Skill.wizard) {
+        if (m_game.getPlayerHero(1) == Skill.priest) {
             heroPos.x = 2.165f;
         }
         m_heroPlayer_2.transform.position = new Vector3(heroPos.x, getBoardTopInMeters() + heroPos.y, 2.0f);

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Diagnostics;
+using Debug = UnityEngine.Debug;
 
 /// <summary>
 /// On-screen debug log. Calls to the static methods are removed unless TEMPORAL_DEBUG is defined.

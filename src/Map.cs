@@ -239,11 +239,11 @@ public class Map : MonoBehaviour
             // A hero bubble goes on the level just before the next board that has a start enemy,
             // or on the last level. Example: start enemies at levels 0 and 15 put the bubble for
             // level 0 on button 14. (int)startEnemy - 1 is used as an m_enemies slot.
-            if (boardInfo.startEnemy != EnemyType.Null)
+            if (boardInfo.startEnemy != Enemy.none)
             {
                 // Find next board with startEnemy != Null.
                 int index = i + 1;
-                while ((index < levelCount) && (m_app.m_boardInfos[index].startEnemy == EnemyType.Null))
+                while ((index < levelCount) && (m_app.m_boardInfos[index].startEnemy == Enemy.none))
                 {
                     index++;
                 }
@@ -254,10 +254,10 @@ public class Map : MonoBehaviour
                 m_heroBubble[enemyType].initialize(getButton(index));
             }
 
-            if (boardInfo.boardTip != BoardTip.None)
+            if (boardInfo.boardTip != BoardTip.none)
             {
                 // Tip values from Controls onward must map in order onto m_tipBubble.
-                int tipIndex = boardInfo.boardTip - BoardTip.Controls;
+                int tipIndex = boardInfo.boardTip - BoardTip.fixing;
                 m_tipBubble[tipIndex].initialize(getButton(i));
             }
         }
@@ -414,9 +414,9 @@ public class Map : MonoBehaviour
 
             BoardInfo boardInfo = m_app.m_boardInfos[i];
 
-            if (unlockedLevels[i] && boardInfo.boardTip != BoardTip.None)
+            if (unlockedLevels[i] && boardInfo.boardTip != BoardTip.none)
             {
-                int tipIndex = boardInfo.boardTip - BoardTip.Controls;
+                int tipIndex = boardInfo.boardTip - BoardTip.fixing;
                 m_tipBubble[tipIndex].display();
             }
 

@@ -6,7 +6,7 @@ public class Tutorial
     [System.Serializable]
     public class Arrow
     {
-        public Position position = null;
+        public Position position;
         public bool lastMoveOffset = false;
         public LineID text;
         public bool hero = false;
