@@ -24,7 +24,7 @@ public static class Program
             }
             catch (Exception e)
             {
-                System.Console.WriteLine("error: " + (e.InnerException ?? e).Message);
+                System.Console.WriteLine("error: " + (e.InnerException ?? e));
             }
         }
         return 0;

@@ -1138,7 +1138,7 @@ public class ApplicationManager : MonoBehaviour {
   /// </summary>
   public void continueWithHero() {
     m_datas.m_selectedHero = m_selectedHero;
-    bool[] posibility = new bool[(int)Skill.count];
+    bool[] posibility = new bool[(int)Skill.neutral];
     posibility[(int)m_datas.m_selectedHero] = true;
     for (int i = 0; i < 3; ++i) {
       int index = Random.Range(0, posibility.Length);
