@@ -379,7 +379,7 @@ public static class Scene
         add<MeshRenderer>(banner.m_topSphere);
         banner.m_bottomSphere = child(go, "bottom");
         add<MeshRenderer>(banner.m_bottomSphere);
-        banner.m_text = ui(go, "text", typeof(Text)) as Text;
+        banner.m_text = ui(go, name + "_text", typeof(Text)) as Text;
         go.SetActive(false);
         return banner;
     }

@@ -1,0 +1,67 @@
+namespace Tests;
+
+using Xunit;
+using Assert = Xunit.Assert;
+using UnityEngine;
+
+/// <summary>
+/// The campaign map and a match against the AI, from the map.
+/// </summary>
+public class MapTests
+{
+    static Play onMap()
+    {
+        var play = new Play();
+        play.run("press Options_setAiSpeed 0.2", "press setPlayer1Hero 0", "press continueWithHero", "wait 1");
+        return play;
+    }
+
+    [Fact]
+    public void TheMapShowsThreeUniversesScrollsAndStartsOnlyUnlockedLevels()
+    {
+        var play = onMap();
+        var screen = play.look();
+        Assert.Contains("windows: map", screen);
+        Assert.Contains("map levels: 1+ 2- 3-", screen);
+        Assert.Contains("banner: shown", screen);
+        float x = play.app.getCamera().transform.position.x;
+        play.run("drag 900 900 300 900", "wait 1");
+        Assert.True(play.app.getCamera().transform.position.x > x);
+        play.run("tap level 2", "wait 1");
+        Assert.Contains("windows: map", play.look());
+        play.run("press showMapMenu", "wait 1", "tap level 1", "wait 1");
+        Assert.Equal("level_01_intro", play.app.m_gameParameters.m_board);
+        Assert.Contains("windows: gameMenu", play.look());
+    }
+
+    [Fact]
+    public void HeroBubbleOpensItsWindowWhichClosesAgain()
+    {
+        var play = onMap();
+        play.run("tap bubble warrior");
+        Assert.Contains("[mapHeroName] Warrior", play.look());
+        play.run("tap level 1");
+        Assert.Contains("windows: mapHero map", play.look());
+        play.run("press hideMapHero");
+        Assert.DoesNotContain("mapHero", play.look().Split('\n')[0]);
+    }
+
+    [Fact]
+    public void WinningAMatchShowsVictoryUnlocksTheNextLevelAndPauseQuitsToTheMap()
+    {
+        var play = onMap();
+        play.run("tap level 1", "wait 1", "press GameUI_pauseButtonClick");
+        Assert.Contains("windows: pauseMenu", play.look());
+        play.run("press GameUI_resumeButtonClick");
+        Assert.Equal(Game.State.playing, play.game.m_state);
+        play.playToEnd();
+        var screen = play.look();
+        Assert.Contains("menu animator: single_result_iap_in", screen);
+        Assert.Contains("[resultText] You win!", screen);
+        play.run("press GameUI_nextLevelButtonClick", "wait 1");
+        Assert.Equal("level_02", play.app.m_gameParameters.m_board);
+        play.run("press GameUI_pauseButtonClick", "press GameUI_quitToMapButtonClick");
+        Assert.Contains("map levels: 1* 2+ 3-", play.look());
+        Assert.True(play.restart().app.m_datas.m_unlockedLevels[1]);
+    }
+}
