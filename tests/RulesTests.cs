@@ -1,0 +1,99 @@
+namespace Tests;
+
+using Xunit;
+using Assert = Xunit.Assert;
+
+/// <summary>
+/// The board rules, on small boards started through ApplicationManager as a level is.
+/// </summary>
+public class RulesTests
+{
+    static Play match(bool againstAI, int difficulty, params string[] rows)
+    {
+        var play = new Play();
+        var parameters = play.app.m_gameParameters;
+        play.app.setPlayer1Hero(0);
+        play.app.setPlayer2Hero(1);
+        parameters.m_singlePlayer = againstAI;
+        parameters.m_difficulty = difficulty;
+        parameters.m_startingPlayer = StartingPlayer.player_1;
+        parameters.m_boardFile = Board.loadBoard("test", string.Join("\n", rows));
+        play.app.startCommon();
+        play.run("wait 2");
+        return play;
+    }
+
+    static void move(Play play, int x, int y, int toX, int toY)
+    {
+        play.run($"tap tile {x} {y}", $"tap tile {toX} {toY}", "wait 3");
+    }
+
+    [Fact]
+    public void ACloneCapturesTheEnemyPawnsAroundIt()
+    {
+        var play = match(false, 1, "xxxxxxxx", "x_____2x", "x______x", "x______x", "x______x", "x___2__x", "x_1_2__x", "xxxxxxxx");
+        move(play, 2, 1, 3, 1);
+        Assert.Equal(Player.player_1, play.game.getCharacter(4, 1));
+        Assert.Equal(Player.player_1, play.game.getCharacter(4, 2));
+        Assert.Equal(4, play.game.getCharacterCount(0));
+        Assert.Equal(2, play.game.getCurrentPlayer().m_ID + 1);
+    }
+
+    [Fact]
+    public void AJumpLeavesItsTileAndAPawnEnteringATeleporterComesOutOfItsPair()
+    {
+        var play = match(false, 1, "xxxxxxxx", "x_____tx", "x______x", "x______x", "x______x", "x______x", "x1_t__2x", "xxxxxxxx");
+        move(play, 1, 1, 3, 1);
+        Assert.Equal(Player.none, play.game.getCharacter(1, 1));
+        Assert.Equal(Player.none, play.game.getCharacter(3, 1));
+        Assert.Equal(Player.player_1, play.game.getCharacter(6, 6));
+    }
+
+    [Fact]
+    public void APawnOnAFixingTileIsFixedAndClaimsTheTilesAround()
+    {
+        var play = match(false, 1, "xxxxxxxx", "x______x", "x______x", "x______x", "x______x", "x_____2x", "x1f____x", "xxxxxxxx");
+        move(play, 1, 1, 2, 1);
+        Assert.Equal(Player.player_1_fixed, play.game.getCharacter(2, 1));
+        Assert.Equal(Tile.fixing_p1, play.board.getTile(3, 1));
+    }
+
+    [Fact]
+    public void ACapturedNeutralPawnJumpsOnItsOwnAfterItsOwnersTurn()
+    {
+        var play = match(false, 1, "xxxxxxxx", "x______x", "x______x", "x______x", "x______x", "x__n__2x", "x1_____x", "xxxxxxxx");
+        move(play, 1, 1, 2, 1);
+        Assert.NotEqual(Player.player_1_neutral, play.game.getCharacter(3, 2));
+        int owned = 0;
+        for (int y = 0; y < 8; ++y)
+            for (int x = 0; x < 8; ++x)
+                if (play.game.getCharacter(x, y) == Player.player_1_neutral) owned++;
+        Assert.Equal(1, owned);
+    }
+
+    [Fact]
+    public void ASideThatCannotMoveEndsTheMatchAndTheEmptyTilesAreFilled()
+    {
+        var play = match(false, 1, "xxxxxxxx", "xxxxxxxx", "xxxxxxxx", "xxxxxxxx", "x__xxxxx", "x__xxxxx", "x1_xx2xx", "xxxxxxxx");
+        move(play, 1, 1, 2, 1);
+        play.run("wait 10");
+        Assert.Equal(Game.State.results, play.game.m_state);
+        Assert.Equal(6, play.game.getCharacterCount(0));
+    }
+
+    [Theory]
+    [InlineData(1)]
+    [InlineData(9)]
+    public void TheAIAnswersWithALegalMove(int difficulty)
+    {
+        var play = match(true, difficulty, "xxxxxxxx", "x______x", "x______x", "x______x", "x____2_x", "x______x", "x1_____x", "xxxxxxxx");
+        move(play, 1, 1, 2, 2);
+        play.run("wait 6");
+        Assert.Equal(1, play.game.getCurrentPlayer().m_ID + 1);
+        int count = play.game.getCharacterCount(1);
+        Assert.InRange(count, 1, 2);
+        for (int y = 0; y < 8; ++y)
+            for (int x = 0; x < 8; ++x)
+                if (play.game.getCharacter(x, y) == Player.player_2) Assert.InRange(System.Math.Max(System.Math.Abs(x - 5), System.Math.Abs(y - 3)), count == 2 ? 0 : 2, 2);
+    }
+}
