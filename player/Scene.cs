@@ -122,7 +122,7 @@ public static class Scene
             { "m_elementUnlocked", app.m_elementUnlockedWindow }, { "m_boardElement", app.m_boardTip },
             { "m_mapHero", app.m_mapHero }, { "m_nextLevel", app.m_resultMenu }, { "m_resultText", app.m_resultMenu },
             { "m_multiResult", app.m_multiResultMenu }, { "m_continueTutorial", app.m_tutorialResult },
-            { "m_tutorialResult", app.m_tutorialResult }, { "m_IAP", app.m_IAPWindow }, { "m_skillButton", app.m_gameMenu },
+            { "m_tutorialResult", app.m_tutorialResult }, { "m_IAPShowButton", app.m_mainMenu }, { "m_IAP", app.m_IAPWindow }, { "m_skillButton", app.m_gameMenu },
             { "m_multiNextLevel", app.m_multiResultMenu }, { "m_resultFrame", app.m_resultMenu },
             { "m_quality", app.m_optionMenu }, { "m_language", app.m_optionMenu }, { "m_musicVolumeSlider", app.m_optionMenu },
             { "m_sfxVolumeSlider", app.m_optionMenu }, { "m_muteButtonImage", app.m_muteButton } };

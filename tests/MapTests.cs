@@ -64,4 +64,34 @@ public class MapTests
         Assert.Contains("map levels: 1* 2+ 3-", play.look());
         Assert.True(play.restart().app.m_datas.m_unlockedLevels[1]);
     }
+
+    [Fact]
+    public void AWinBeforeANewElementShowsItsTipThenTheResult()
+    {
+        var play = onMap();
+        play.run("press setLevel 3", "wait 1");
+        Assert.True(play.app.winCurrentLevel());
+        play.app.GameUI_showResult(20, 5);
+        Assert.Contains("[elementUnlockedTitle] Fixing tile", play.look());
+        play.run("press Menu_hideElementUnlocked");
+        Assert.Contains("windows: resultMenu", play.look());
+        Assert.True(play.app.m_datas.m_unlockedLevels[4]);
+    }
+
+    [Fact]
+    public void AWinAtTheEndOfAUniverseOpensThePortalAndTheLastLevelPlaysTheEnding()
+    {
+        var play = onMap();
+        play.run("press setLevel 14", "wait 1");
+        Assert.False(play.app.winCurrentLevel());
+        Assert.Equal("activation", Scene.map.m_transitions[0].GetComponent<Animator>().state);
+        play.run("wait 10");
+        Assert.Contains("16+", play.look());
+        play.run("press setLevel 44", "wait 1");
+        Assert.False(play.app.winCurrentLevel());
+        play.run("wait 2");
+        var screen = play.look();
+        Assert.Contains("movies played: ending_warrior.mp4", screen);
+        Assert.Contains("windows: creditsMenu", screen);
+    }
 }
