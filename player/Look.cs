@@ -20,6 +20,7 @@ public static class Look
         var track = typeof(Audio).GetField("m_currentTrack", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Audio.get()) as AudioSource;
         text.Append("\nmusic: ").Append(track != null && track.isPlaying && track.clip != null ? track.clip.name : "none");
         text.Append(" (music volume ").Append(app.m_datas.m_musicVolume).Append(", sfx volume ").Append(app.m_datas.m_sfxVolume).Append(app.m_datas.m_muted ? ", muted" : "").Append(')');
+        text.Append("\nquality: ").Append(QualitySettings.names[QualitySettings.GetQualityLevel()]).Append(", language: ").Append(Localization.ms_language);
         text.Append("\nbanner: ").Append(AdCrap.bannerShown ? "shown" : "hidden").Append(", interstitials shown: ").Append(AdCrap.interstitialsShown);
         text.Append(", movies played: ").Append(EngineHost.moviesPlayed.Count == 0 ? "none" : string.Join(", ", EngineHost.moviesPlayed));
         text.Append('\n');
@@ -31,6 +32,8 @@ public static class Look
         {
             if (!button.interactable) text.Append("  (").Append(button.name).Append(" disabled)\n");
         }
+        var multiHeroMenu = app.m_heroMenuMultiplayer.GetComponent<HeroMenuMultiplayer>();
+        if (app.m_heroMenuMultiplayer.activeInHierarchy) text.Append("picks: player 1 ").Append(multiHeroMenu.m_player1Hero.sprite?.name).Append(", player 2 ").Append(multiHeroMenu.m_player2Hero.sprite?.name).Append('\n');
         if (app.getBoard().m_scoreBar.activeInHierarchy) board(app, text);
         if (app.m_map.activeInHierarchy) map(app, text);
         return text.ToString();

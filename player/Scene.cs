@@ -166,7 +166,7 @@ public static class Scene
             { "OptionMenu", app.m_optionMenu }, { "HeroMenu", app.m_heroMenu }, { "TutorialResult", app.m_tutorialResult },
             { "PauseMenu", app.m_pauseMenu }, { "MultiContinue", app.m_multiContinue }, { "MultiConfig", app.m_multiConfig },
             { "MultiPauseMenu", app.m_multiPauseMenu }, { "TutorialPauseMenu", app.m_tutorialPauseMenu },
-            { "ChangeHero", app.m_changeHeroMenu }, { "ResultMenu", app.m_resultMenu }, { "MultiResultMenu", app.m_multiResultMenu },
+            { "ChangeHero", app.m_changeHeroMenu }, { "ResultMenu", app.m_resultMenu }, { "MultiResultMenu_next", app.m_multiNextLevel.gameObject }, { "MultiResultMenu", app.m_multiResultMenu },
             { "ElementUnlocked", app.m_elementUnlockedWindow }, { "Multi_hero", app.m_heroMenuMultiplayer },
             { "Loading", app.m_loading }, { "Credits", app.m_creditsMenu }, { "IAP_show", app.m_IAPShowButton.gameObject },
             { "IAP", app.m_IAPWindow }, { "Other", appGratisPopup } };

@@ -94,6 +94,6 @@ public class RulesTests
         Assert.InRange(count, 1, 2);
         for (int y = 0; y < 8; ++y)
             for (int x = 0; x < 8; ++x)
-                if (play.game.getCharacter(x, y) == Player.player_2) Assert.InRange(System.Math.Max(System.Math.Abs(x - 5), System.Math.Abs(y - 3)), count == 2 ? 0 : 2, 2);
+                if (play.game.getCharacter(x, y) == Player.player_2) Assert.InRange(System.Math.Max(System.Math.Abs(x - 5), System.Math.Abs(y - 4)), count == 2 ? 0 : 2, 2);
     }
 }
