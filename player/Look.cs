@@ -26,7 +26,10 @@ public static class Look
         text.Append('\n');
         foreach (var label in Scene.root.GetComponentsInChildren<Text>(false))
         {
-            if (!string.IsNullOrEmpty(label.text)) text.Append("  [").Append(label.name).Append("] ").Append(label.text.Replace("\n", " / ")).Append('\n');
+            // A tutorial arrow that is hidden or leaving shows nothing.
+            var arrow = label.transform.parent.GetComponent<TutorialArrow>();
+            if (arrow != null && arrow.GetComponent<Animator>().state is "hidden" or "disappear" or "") continue;
+            if (!string.IsNullOrEmpty(label.text)) text.Append("  [").Append(arrow != null ? arrow.name : label.name).Append("] ").Append(label.text.Replace("\n", " / ")).Append('\n');
         }
         foreach (var button in Scene.root.GetComponentsInChildren<Button>(false))
         {

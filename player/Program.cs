@@ -97,6 +97,13 @@ public static class Commands
             name = name.Substring(dot + 1);
             target = Scene.root.GetComponentsInChildren<MonoBehaviour>(true).First(c => c.GetType().Name == typeName);
         }
+        // A button that is not interactable, or not shown, does not call its method.
+        var app = ApplicationManager.get();
+        Button button = name switch {
+            "TutorialUI_continueButtonClick" => app.m_continueTutorial, "GameUI_skillButtonClick" => app.m_skillButton,
+            "GameUI_nextLevelButtonClick" => app.m_nextLevel, "MultiUI_resultNextButtonClick" => app.m_multiNextLevel,
+            "IAP_show" => app.m_IAPShowButton, "IAP_close" => app.m_IAPCloseButton, _ => null };
+        if (button != null && (!button.interactable || !button.gameObject.activeInHierarchy)) return;
         int count = argument == null ? 0 : 1;
         var method = target.GetType().GetMethods().First(m => m.Name == name && m.GetParameters().Count(p => !p.IsOptional) <= count && m.GetParameters().Length >= count);
         var parameters = method.GetParameters();

@@ -91,14 +91,14 @@ public static class Tutorials
         return step(TutorialEvent.gameEnd, false, free(), unitBar(LineID.Tutorial_win_condition));
     }
 
-    static Tutorial tutorial(params Tutorial.Step[] steps)
+    public static Tutorial tutorial(params Tutorial.Step[] steps)
     {
         var tutorial = new Tutorial();
         tutorial.m_steps = steps;
         return tutorial;
     }
 
-    static Tutorial.Step step(TutorialEvent endEvent, bool waitForEvent, Move aiMove, params Tutorial.Arrow[] arrows)
+    public static Tutorial.Step step(TutorialEvent endEvent, bool waitForEvent, Move aiMove, params Tutorial.Arrow[] arrows)
     {
         var step = new Tutorial.Step();
         step.endEvent = endEvent;

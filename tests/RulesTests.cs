@@ -87,13 +87,18 @@ public class RulesTests
     public void TheAIAnswersWithALegalMove(int difficulty)
     {
         var play = match(true, difficulty, "xxxxxxxx", "x______x", "x______x", "x______x", "x____2_x", "x______x", "x1_____x", "xxxxxxxx");
+        var before = new int[8, 8];
+        for (int y = 0; y < 8; ++y)
+            for (int x = 0; x < 8; ++x) before[y, x] = play.game.getCharacter(x, y);
         move(play, 1, 1, 2, 2);
         play.run("wait 6");
         Assert.Equal(1, play.game.getCurrentPlayer().m_ID + 1);
-        int count = play.game.getCharacterCount(1);
-        Assert.InRange(count, 1, 2);
+        var destination = new Position(-1, -1);
         for (int y = 0; y < 8; ++y)
             for (int x = 0; x < 8; ++x)
-                if (play.game.getCharacter(x, y) == Player.player_2) Assert.InRange(System.Math.Max(System.Math.Abs(x - 5), System.Math.Abs(y - 4)), count == 2 ? 0 : 2, 2);
+                if (before[y, x] == Player.none && play.game.getCharacter(x, y) == Player.player_2 && (x, y) != (2, 2)) { Assert.True(destination.isNone()); destination = new Position(x, y); }
+        int distance = System.Math.Max(System.Math.Abs(destination.x - 5), System.Math.Abs(destination.y - 3));
+        Assert.InRange(distance, 1, 2);
+        Assert.Equal(distance == 1 ? Player.player_2 : Player.none, play.game.getCharacter(5, 3));
     }
 }
