@@ -101,4 +101,16 @@ public class RulesTests
         Assert.InRange(distance, 1, 2);
         Assert.Equal(distance == 1 ? Player.player_2 : Player.none, play.game.getCharacter(5, 3));
     }
+
+    [Fact]
+    public void TheAISpeedSettingScalesTheAIsWait()
+    {
+        foreach (var (speed, turnAfter) in new[] { (3f, 2), (0.2f, 1) })
+        {
+            var play = match(true, 1, "xxxxxxxx", "x______x", "x______x", "x______x", "x____2_x", "x______x", "x1_____x", "xxxxxxxx");
+            play.run($"press Options_setAiSpeed {speed}");
+            move(play, 1, 1, 2, 2);
+            Assert.Equal(turnAfter, play.game.getCurrentPlayer().m_ID + 1);
+        }
+    }
 }
