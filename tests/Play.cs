@@ -30,6 +30,20 @@ public class Play
         return new Play(prefsPath);
     }
 
+    /// <summary>
+    /// A match on a board given in text (top row first), player 1 to start, once setup has set the
+    /// heroes and sides.
+    /// </summary>
+    public static Play onBoard(System.Action<Play> setup, params string[] rows)
+    {
+        var play = new Play();
+        setup(play);
+        play.app.m_gameParameters.m_startingPlayer = StartingPlayer.player_1;
+        play.app.m_gameParameters.m_boardFile = Board.loadBoard("test", string.Join("\n", rows));
+        play.app.startCommon();
+        return play;
+    }
+
     public string run(params string[] lines)
     {
         var output = new StringBuilder();

@@ -10,15 +10,13 @@ public class RulesTests
 {
     static Play match(bool againstAI, int difficulty, params string[] rows)
     {
-        var play = new Play();
-        var parameters = play.app.m_gameParameters;
-        play.app.setPlayer1Hero(0);
-        play.app.setPlayer2Hero(1);
-        parameters.m_singlePlayer = againstAI;
-        parameters.m_difficulty = difficulty;
-        parameters.m_startingPlayer = StartingPlayer.player_1;
-        parameters.m_boardFile = Board.loadBoard("test", string.Join("\n", rows));
-        play.app.startCommon();
+        var play = Play.onBoard(p =>
+        {
+            p.app.setPlayer1Hero(0);
+            p.app.setPlayer2Hero(1);
+            p.app.m_gameParameters.m_singlePlayer = againstAI;
+            p.app.m_gameParameters.m_difficulty = difficulty;
+        }, rows);
         play.run("wait 2");
         return play;
     }

@@ -15,16 +15,14 @@ public class TutorialTests
     /// </summary>
     static Play match(int hero, Tutorial tutorial, params string[] rows)
     {
-        var play = new Play();
-        var parameters = play.app.m_gameParameters;
-        play.app.setPlayer1Hero(hero);
-        parameters.m_singlePlayer = true;
-        parameters.m_difficulty = 1;
-        parameters.m_startingPlayer = StartingPlayer.player_1;
-        parameters.m_isBasicsTutorial = tutorial != null;
-        if (tutorial != null) play.game.m_basicsTutorial = tutorial;
-        parameters.m_boardFile = Board.loadBoard("test", string.Join("\n", rows));
-        play.app.startCommon();
+        var play = Play.onBoard(p =>
+        {
+            p.app.setPlayer1Hero(hero);
+            p.app.m_gameParameters.m_singlePlayer = true;
+            p.app.m_gameParameters.m_difficulty = 1;
+            p.app.m_gameParameters.m_isBasicsTutorial = tutorial != null;
+            if (tutorial != null) p.game.m_basicsTutorial = tutorial;
+        }, rows);
         play.run("wait 1");
         return play;
     }
