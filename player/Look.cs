@@ -18,7 +18,7 @@ public static class Look
         }
         text.Append("\nmenu animator: ").Append(Scene.menuAnimator.state);
         var track = typeof(Audio).GetField("m_currentTrack", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Audio.get()) as AudioSource;
-        text.Append("\nmusic: ").Append(track != null && track.isPlaying && track.clip != null ? track.clip.name : "none");
+        text.Append("\nmusic: ").Append(track != null && track.isPlaying && track.clip != null ? track.clip.name + " at volume " + track.volume : "none");
         text.Append(" (music volume ").Append(app.m_datas.m_musicVolume).Append(", sfx volume ").Append(app.m_datas.m_sfxVolume).Append(app.m_datas.m_muted ? ", muted" : "").Append(')');
         text.Append("\nquality: ").Append(QualitySettings.names[QualitySettings.GetQualityLevel()]).Append(", language: ").Append(Localization.ms_language);
         text.Append("\nbanner: ").Append(AdCrap.bannerShown ? "shown" : "hidden").Append(", interstitials shown: ").Append(AdCrap.interstitialsShown);

@@ -152,6 +152,8 @@ public static class Scene
         app.m_nonMutedSprite = new Sprite("sound_on");
         app.m_multiResultPawns = new Sprite[(int)Skill.count];
         for (int i = 0; i < app.m_multiResultPawns.Length; ++i) app.m_multiResultPawns[i] = new Sprite(((Skill)i) + "_pawn");
+        // The volume sliders start at Audio's own starting volume, as set in the scene.
+        app.m_musicVolumeSlider.value = app.m_sfxVolumeSlider.value = 1f;
         app.m_musicVolumeSlider.onValueChanged.AddListener(v => app.Options_setMusicVolume());
         app.m_sfxVolumeSlider.onValueChanged.AddListener(v => app.Options_setSfxVolume());
 
@@ -180,6 +182,10 @@ public static class Scene
             }
             field.SetValue(translation, ui(parent, field.Name, typeof(Text)));
         }
+        // The _iap states show the pause and result windows with their Remove-ads offer, the others without it.
+        clipOffer("single_pause_in", "single_pause_iap_in", translation.PauseMenu_iap);
+        clipOffer("single_result_in", "single_result_iap_in", translation.ResultMenu_iap);
+        clipOffer("single_element_unlock_out", "single_element_unlock_iap_out", translation.ResultMenu_iap);
 
         buildHeroMenus(app);
     }
@@ -188,6 +194,12 @@ public static class Scene
     {
         menuAnimator.clips[name + "_in"] = () => window.SetActive(true);
         menuAnimator.clips[name + "_out"] = () => window.SetActive(false);
+    }
+
+    static void clipOffer(string state, string iapState, Text offer)
+    {
+        menuAnimator.clips[state] += () => offer.gameObject.SetActive(false);
+        menuAnimator.clips[iapState] += () => offer.gameObject.SetActive(true);
     }
 
     static void buildHeroMenus(ApplicationManager app)

@@ -34,7 +34,7 @@ public static class SceneData
     {
         game.m_move = pattern("ttttt", "tccct", "tc_ct", "tccct", "ttttt");
         game.m_capture = pattern("_____", "_aaa_", "_a_a_", "_aaa_", "_____");
-        game.m_ninja = pattern("ttttttt", "ttttttt", "ttccctt", "ttc_ctt", "ttccctt", "ttttttt", "ttttttt");
+        game.m_ninja = pattern("ttttttt", "t_____t", "t_____t", "t_____t", "t_____t", "t_____t", "ttttttt");
         game.m_cloneOnly = pattern("_____", "_ccc_", "_c_c_", "_ccc_", "_____");
         game.m_fixing = pattern("_____", "_fff_", "_f_f_", "_fff_", "_____");
         game.m_neutralMove = pattern("ttttt", "t___t", "t___t", "t___t", "ttttt");

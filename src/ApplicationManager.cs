@@ -284,7 +284,13 @@ public class ApplicationManager : MonoBehaviour {
     if (isPlaying()) {
       if (InputManager.isJustPressed(KeyCode.Escape)) {
         if (m_game.isPaused()) {
-          GameUI_resumeButtonClick();
+          if (!m_gameParameters.m_singlePlayer) {
+            MultiUI_pauseResumeButtonClick();
+          } else if (!isTutorial()) {
+            GameUI_resumeButtonClick();
+          } else {
+            TutorialUI_pauseResumeMenuButtonClick();
+          }
         } else {
           GameUI_pauseButtonClick();
         }

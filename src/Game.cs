@@ -162,7 +162,7 @@ public class Game : MonoBehaviour
                 m_aiThreadAborted.ai.abortThread();
             }
 
-            if (m_aiThreadAborted.thread != null)
+            if (m_aiThreadAborted.thread != null && m_aiThreadAborted.thread.IsAlive)
             {
                 m_aiThreadAborted.thread.Priority = ThreadPriority.Lowest;
             }

@@ -241,7 +241,7 @@ public class Map : MonoBehaviour
             // level 0 on button 14. (int)startEnemy - 1 is used as an m_enemies slot.
             if (boardInfo.startEnemy != Enemy.none)
             {
-                // Find next board with startEnemy != Null.
+                // Find next board with startEnemy != Enemy.none.
                 int index = i + 1;
                 while ((index < levelCount) && (m_app.m_boardInfos[index].startEnemy == Enemy.none))
                 {
@@ -256,7 +256,7 @@ public class Map : MonoBehaviour
 
             if (boardInfo.boardTip != BoardTip.none)
             {
-                // Tip values from Controls onward must map in order onto m_tipBubble.
+                // Tip values from fixing onward must map in order onto m_tipBubble.
                 int tipIndex = boardInfo.boardTip - BoardTip.fixing;
                 m_tipBubble[tipIndex].initialize(getButton(i));
             }

@@ -66,6 +66,18 @@ public class MapTests
     }
 
     [Fact]
+    public void ARestartAfterTheAIsSearchHasEndedStartsAFreshMatch()
+    {
+        var play = onMap();
+        play.run("tap level 1", "wait 2", "tap tile 1 1", "tap tile 2 2", "wait 0.1");
+        System.Threading.Thread.Sleep(1000);   // the search ends; its move waits for the AI's pace
+        play.run("key escape", "press GameUI_restartButtonClick", "wait 1");
+        var screen = play.look();
+        Assert.Contains("score: player 1 (warrior) 1 - player 2 ", screen);
+        Assert.Contains("turn: player 1, state playing", screen);
+    }
+
+    [Fact]
     public void AWinBeforeANewElementShowsItsTipThenTheResult()
     {
         var play = onMap();

@@ -39,6 +39,14 @@ public class MenuTests
     }
 
     [Fact]
+    public void AMutedSaveStartsSilent()
+    {
+        var play = new Play();
+        play.run("press GameUI_toggleSound");
+        Assert.Contains("music: menu_track_1 at volume 0 (music volume 0, sfx volume 0, muted)", play.restart().look());
+    }
+
+    [Fact]
     public void DeletingProgressKeepsTheSettingsAndCancelKeepsEverything()
     {
         var play = new Play();

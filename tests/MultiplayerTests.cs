@@ -34,6 +34,21 @@ public class MultiplayerTests
         return new string[0];
     }
 
+    [Fact]
+    public void EscapeOnATwoPlayerOrTutorialPauseResumesThroughItsOwnWindow()
+    {
+        var play = new Play();
+        play.run("press Main_multiPlayer", "press MultiUI_configLevelCountButtonClick 2", "press setPlayer1Hero 0", "press setPlayer2Hero 1",
+            "press HeroMenuMultiplayer.startButtonClick", "wait 2", "press GameUI_pauseButtonClick", "key escape");
+        Assert.DoesNotContain("multiPauseMenu", play.look());
+        Assert.Equal(Game.State.playing, play.game.m_state);
+
+        play = new Play();
+        play.run("press Main_singlePlayer", "press setPlayer1HeroAndStartTutorial 0", "wait 3", "press GameUI_pauseButtonClick", "key escape");
+        Assert.DoesNotContain("tutorialPauseMenu", play.look());
+        Assert.Equal(Game.State.playing, play.game.m_state);
+    }
+
     /// <summary>
     /// Both players tap their moves until the result window comes; returns the lines played.
     /// </summary>

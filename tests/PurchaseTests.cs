@@ -31,6 +31,16 @@ public class PurchaseTests
     }
 
     [Fact]
+    public void ThePauseWindowOpensThePurchaseWindowAndAMatchWithoutItDoesNot()
+    {
+        var play = new Play();
+        play.run("press setPlayer1Hero 0", "press continueWithHero", "wait 1", "tap level 1", "wait 1", "press IAP_show");
+        Assert.DoesNotContain("IAPWindow", play.look());
+        play.run("press GameUI_pauseButtonClick", "press IAP_show");
+        Assert.Contains(" IAPWindow", play.look());
+    }
+
+    [Fact]
     public void AnApprovedPurchaseRemovesTheAdsForGood()
     {
         var play = new Play();
@@ -52,6 +62,7 @@ public class PurchaseTests
         for (int start = 2; start <= 6; ++start) play.run("press GameUI_pauseButtonClick", "press GameUI_restartButtonClick");
         play.run("press GameUI_pauseButtonClick");
         Assert.Contains("menu animator: single_pause_in\n", play.look());
+        Assert.DoesNotContain("[PauseMenu_iap]", play.look());
         Assert.Contains("banner: hidden, interstitials shown: 0", play.look());
         play.run("press GameUI_resumeButtonClick");
         play.app.GameUI_showResult(2, 0);   // what Game calls when the level ends

@@ -153,6 +153,16 @@ public class TutorialTests
     }
 
     [Fact]
+    public void TheNinjaKeepsItsSkillWhenItClones()
+    {
+        var play = loaded(3, "xxxxxxxx", "x_____2x", "x______x", "x______x", "x______x", "x______x", "x1_____x", "xxxxxxxx");
+        play.run(taps(1, 1, 2, 2));
+        Assert.Equal(Player.player_1, at(play, 1, 1));
+        Assert.Equal(Player.player_1, at(play, 2, 2));
+        Assert.Contains("skill loading: player 1 10/10", play.look());
+    }
+
+    [Fact]
     public void TheSkillLoadedEventComesOnlyWhenTheLoadingCrossesTen()
     {
         var tutorial = Tutorials.tutorial(Tutorials.step(TutorialEvent.skillLoaded, true, none()), Tutorials.step(TutorialEvent.skillLoaded, true, none()));
