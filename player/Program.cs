@@ -105,8 +105,11 @@ public static class Commands
             "IAP_close" => app.m_IAPCloseButton, _ => null };
         if (button != null && (!button.interactable || !button.gameObject.activeInHierarchy)) return;
         // The Remove-ads offer stands on the main menu, the pause window and the result window.
-        var translation = Scene.root.GetComponentsInChildren<MenuTranslation>(true)[0];
-        if (name == "IAP_show" && !new Component[] { app.m_IAPShowButton, translation.PauseMenu_iap, translation.ResultMenu_iap }.Any(offer => offer.gameObject.activeInHierarchy)) return;
+        if (name == "IAP_show")
+        {
+            var translation = Scene.root.GetComponentsInChildren<MenuTranslation>(true)[0];
+            if (!new Component[] { app.m_IAPShowButton, translation.PauseMenu_iap, translation.ResultMenu_iap }.Any(offer => offer.gameObject.activeInHierarchy)) return;
+        }
         int count = argument == null ? 0 : 1;
         var method = target.GetType().GetMethods().First(m => m.Name == name && m.GetParameters().Count(p => !p.IsOptional) <= count && m.GetParameters().Length >= count);
         var parameters = method.GetParameters();
