@@ -117,8 +117,7 @@ public class AI {
 	}
 	
 	/// <summary>
-	/// Medium has no case, so m_possiblePaths stays empty for it and chooseBetweenPossiblePaths
-	/// would be called on an empty list.
+	/// Medium picks its move as easy does.
 	/// </summary>
 	public void getMove(){
 		bruteForce();
@@ -126,6 +125,7 @@ public class AI {
 			m_possiblePaths.Clear();
 			switch(m_difficulty){
 				case Difficulty.easy:
+				case Difficulty.medium:
 					generatePossibleEasyPaths(m_root);
 				break;
 				case Difficulty.hard:
@@ -178,6 +178,10 @@ public class AI {
 		if(finalScore == 0){
 			finalScore++;
 		}
+		// A target past the last bucket aims at the last bucket.
+		if(finalScore > MAX_SCORE_GAP){
+			finalScore = MAX_SCORE_GAP;
+		}
 		
 		// Takes the nearest non-empty bucket at or above the target, and only then searches
 		// downward.
@@ -223,11 +227,9 @@ public class AI {
 		for(int i = 0; i < m_root.m_paths.Count; i++){
 			Path buff = start.m_paths[i];
 			if(buff.getScore(PLAYER_2) > bestPath.getScore(PLAYER_2)){
-				if(buff.getChildsWorstScore(PLAYER_2) >= bestPath.getChildsWorstScore(PLAYER_2)){
-					bestPath = buff;
-					m_possiblePaths.Clear();
-					m_possiblePaths.Add(buff);
-				}
+				bestPath = buff;
+				m_possiblePaths.Clear();
+				m_possiblePaths.Add(buff);
 			} else if(buff.getScore(PLAYER_2) == bestPath.getScore(PLAYER_2)){
 				if(buff.getChildsWorstScore(PLAYER_2) > bestPath.getChildsWorstScore(PLAYER_2)){
 					bestPath = buff;
@@ -539,7 +541,8 @@ public class AI {
 						
 						bufferPath.setSkillLoading(player, SKILL_TURN_OFF);
 						bufferPath.m_move = new Move(ActionType.none, true, x, y, i, j, -1, -1);
-						bufferPath.m_board[j, i] = player;
+						bufferPath.removeCharacter(i, j);
+						bufferPath.addCharacter(i, j, player);
 						bufferPath.removeCharacter(x, y);
 						
 						captureAdjacent(i, j, bufferPath, false, m_game.m_priestCapture);

@@ -196,8 +196,8 @@ public class Board : MonoBehaviour {
         int type = 0;
         // Teleporters are paired at random: the first one left is matched with a random other one,
         // and the pair is given the next type from tp_1 upward. With an odd count, the last one
-        // left gets Random.Range(1, 1), which returns 1 and is past the end of the list.
-        while (teleportersToFind.Count > 0) {
+        // is left unpaired.
+        while (teleportersToFind.Count > 1) {
             // The lower bound of 1 keeps the first entry from being paired with itself. The upper
             // bound is exclusive for integers, so index stays between 1 and Count - 1.
             int index = Random.Range(1, teleportersToFind.Count);

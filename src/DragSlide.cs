@@ -130,12 +130,11 @@ public class DragSlide : MonoBehaviour
 			y += ySpacing;
 		}
 		
-		// The start is the last point of the bottom row; the content is put at +m_halfLimits.x,
-		// but at +m_halfLimits.y in y, so the two only match when there is no vertical travel.
+		// The start is the last point of the bottom row, where the content is put.
 		m_snapTarget = m_snapPositions[m_snapCountX - 1];
 		
 		m_snapIndexes.set(m_snapCountX - 1, 0);
-		m_contentTransform.localPosition = new Vector3(m_halfLimits.x, m_halfLimits.y);
+		m_contentTransform.localPosition = new Vector3(m_halfLimits.x, -m_halfLimits.y);
 		
 		m_snapAdvance = snapAdvance;
 		
@@ -287,9 +286,9 @@ public class DragSlide : MonoBehaviour
 					Vector2 targetAdvancement = Vector2.Scale(m_dragVelocity.normalized, advancement);
 					
 					m_snapTarget = m_snapPositions[0];
-					// The search starts at a squared radius of one half-spacing diagonal; if no
-					// point is that close, the target stays at point 0.
-					float minDistance = m_xSpacing * m_xSpacing + m_ySpacing * m_ySpacing;
+					// The nearest point wins, however far the lookup point went past an edge.
+					float minDistance = float.MaxValue;
+					Position storedIndexes = m_snapIndexes;
 					
 					for (int i = 0; i < m_snapCountY; ++i)
 					{
@@ -301,15 +300,15 @@ public class DragSlide : MonoBehaviour
 								m_snapTarget = m_snapPositions[i * m_snapCountX + j];
 								minDistance = tempDist;
 								
-								// The flag is raised only when the chosen cell differs from the
-								// stored one; it stays raised until the next touch begins.
-								if (m_snapIndexes.x != j || m_snapIndexes.y != i)
-									m_hasJustSnapped = true;
-								
 								m_snapIndexes.set(j, i);
 							}
 						}
 					}
+					
+					// The flag is raised only when the chosen cell differs from the stored one; it
+					// stays raised until the next touch begins.
+					if (m_snapIndexes.x != storedIndexes.x || m_snapIndexes.y != storedIndexes.y)
+						m_hasJustSnapped = true;
 					
 					m_justStopedTouching = false;
 				}

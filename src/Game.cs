@@ -1273,6 +1273,7 @@ public class Game : MonoBehaviour
                     {
                         player.useSkill();
 
+                        Position sacrificed = m_selected;
                         removeCharacter(m_selected);
                         m_board.disappear(m_selected, m_currentPlayer);
                         unselectCharacater();
@@ -1302,7 +1303,7 @@ public class Game : MonoBehaviour
 
                         // The move records the sacrificed pawn as its origin and the converted
                         // pawn as its destination, with no move action.
-                        Move generatedMove = new Move(ActionType.none, true, m_selected.x, m_selected.y, position.x, position.y);
+                        Move generatedMove = new Move(ActionType.none, true, sacrificed.x, sacrificed.y, position.x, position.y);
 
                         m_tutorial.setPlayerMove(generatedMove);
 
@@ -1717,6 +1718,8 @@ public class Game : MonoBehaviour
         // move resets it to 0.
         if (m_aiWaitAge == 0f)
         {
+            m_aiShowSelected = false;
+
             if (m_tutorial.isActive() && m_tutorial.hasAiMove())
             {
                 m_aiChosedMove = m_tutorial.getAiMove();
@@ -1724,7 +1727,6 @@ public class Game : MonoBehaviour
             else
             {
                 m_aiChosedMove = null;
-                m_aiShowSelected = false;
 
                 // The AI works on a new thread each turn. Its result is polled through ai.m_move
                 // rather than waited on, so the frame loop keeps running.

@@ -28,8 +28,8 @@ public class Path
     public bool m_isDeadPath = false;
 
     /// <summary>
-    /// Scores are counted only from cells holding 0 or 1; fixed and neutral variants are not
-    /// counted here.
+    /// Scores are counted from cells holding 0 or 1, and 5 or 6 folded as addCharacter folds them;
+    /// fixed and neutral pieces are not counted here.
     /// </summary>
     public Path(int[,] board, int[,] specialTiles, int[,] tpExits, int tpKnownExits)
     {
@@ -40,9 +40,9 @@ public class Path
             {
                 m_board[i, j] = board[i, j];
 
-                if (board[i, j] == 0 || board[i, j] == 1)
+                if (board[i, j] == 0 || board[i, j] == 1 || board[i, j] == 5 || board[i, j] == 6)
                 {
-                    m_scores[board[i, j]]++;
+                    m_scores[board[i, j] % 5]++;
                 }
             }
         }

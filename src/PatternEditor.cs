@@ -25,10 +25,10 @@ public class PatternEditor
 			}
 		}
 		
-		if (GUILayout.Button("-Radius"))
+		if (GUILayout.Button("-Radius") && radius > 0)
 		{
 			// Shrinking keeps the inner ring: cell (i,j) takes the old cell (i+1,j+1), so the
-			// outer border is dropped. Radius 0 would give a negative size.
+			// outer border is dropped. Radius 0 does not shrink.
 			Action[] tempActions = new Action[((radius - 1) * 2 + 1) * ((radius - 1) * 2 + 1)];
 				
 			for(int i = 0; i < (radius - 1) * 2 + 1; ++i)

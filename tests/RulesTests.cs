@@ -45,6 +45,9 @@ public class RulesTests
         Assert.Equal(Player.none, play.game.getCharacter(1, 1));
         Assert.Equal(Player.none, play.game.getCharacter(3, 1));
         Assert.Equal(Player.player_1, play.game.getCharacter(6, 6));
+        // A third teleporter is left unpaired.
+        play = match(false, 1, "xxxxxxxx", "x_____tx", "x______x", "x__t___x", "x______x", "x______x", "x1_t__2x", "xxxxxxxx");
+        Assert.Equal(Game.State.playing, play.game.m_state);
     }
 
     [Fact]
@@ -80,11 +83,14 @@ public class RulesTests
     }
 
     [Theory]
-    [InlineData(1)]
-    [InlineData(9)]
-    public void TheAIAnswersWithALegalMove(int difficulty)
+    [InlineData(1, AI.Difficulty.easy)]
+    [InlineData(9, AI.Difficulty.hard)]
+    [InlineData(1, AI.Difficulty.medium)]
+    [InlineData(20, AI.Difficulty.easy)]    // a capture target past the AI's last bucket
+    public void TheAIAnswersWithALegalMove(int difficulty, AI.Difficulty level)
     {
         var play = match(true, difficulty, "xxxxxxxx", "x______x", "x______x", "x______x", "x____2_x", "x______x", "x1_____x", "xxxxxxxx");
+        play.game.setDifficulty(level);
         var before = new int[8, 8];
         for (int y = 0; y < 8; ++y)
             for (int x = 0; x < 8; ++x) before[y, x] = play.game.getCharacter(x, y);
@@ -98,6 +104,24 @@ public class RulesTests
         int distance = System.Math.Max(System.Math.Abs(destination.x - 5), System.Math.Abs(destination.y - 3));
         Assert.InRange(distance, 1, 2);
         Assert.Equal(distance == 1 ? Player.player_2 : Player.none, play.game.getCharacter(5, 3));
+    }
+
+    [Fact]
+    public void TheHardAIPlaysItsHighestScoringMoveAPriestsSkillIncluded()
+    {
+        // The jump to 3,6 takes two pawns, though the reply from 6,6 takes all three back; the
+        // jump to 1,4 takes none and is safe.
+        var play = match(true, 9, "xxxx1__x", "x2x___1x", "xxxx1__x", "x_xxxxxx", "xxxxxxxx", "xxxxxxxx", "xxxxxxxx", "x1_xxxxx");
+        move(play, 1, 0, 2, 0);
+        play.run("wait 6");
+        Assert.Equal(Player.player_2, play.game.getCharacter(3, 6));
+        // The loaded priest converts one of the three pawns at the right, which takes the other
+        // two (3 pawns), rather than cloning (2).
+        play = match(true, 9, "xxxxxxxx", "x2_xx11x", "x__xx_1x", "x__xx__x", "xxxxxxxx", "xxxxxxxx", "x1__xxxx", "xxxxxxxx");
+        play.game.getPlayer(1).setSkillLoading(Player.skillLoadedValue);
+        move(play, 1, 1, 2, 1);
+        play.run("wait 6");
+        Assert.False(play.game.getPlayer(1).isSkillLoaded());
     }
 
     [Fact]

@@ -55,6 +55,10 @@ public class TutorialTests
         var screen = play.look();
         Assert.Contains("windows: heroMenu", screen);
         Assert.Contains("[HeroMenu_robot_skill_description] Clone twice in the same turn.", screen);
+        // A flick back past the first page stays on the first page.
+        play.run("drag 600 900 400 900", "drag 400 900 700 900", "wait 2");
+        var slide = play.app.m_heroMenu.GetComponent<DragSlide>();
+        Assert.Equal(slide.m_halfLimits.x, slide.m_content.transform.localPosition.x, 2);
 
         play.run("press setPlayer1HeroAndStartTutorial 3", "wait 2");
         Assert.Equal("tutorial_basics", play.app.m_gameParameters.m_board);
