@@ -476,6 +476,7 @@ public class ApplicationManager : MonoBehaviour {
       break;
     case State.multiConfig:
       m_menuAnimator.Play("multi_config_out");
+      m_datas.load();   // drops a match count chosen for a series that was not started
       showMainMenu();
       playSound = true;
       break;

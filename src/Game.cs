@@ -769,9 +769,10 @@ public class Game : MonoBehaviour
 
                         m_waitResultCapture = 0;
 
-                        // If player 0 is out of moves, the empty tiles are filled for player 1
-                        // (m_waitResultCapture = 1). Otherwise they are filled for player 0.
-                        if (isOutOfMoves(0))
+                        // If player 0 is out of moves, ninja skill included as in the end
+                        // check, the empty tiles are filled for player 1 (m_waitResultCapture =
+                        // 1). Otherwise they are filled for player 0.
+                        if (isOutOfMoves(0, true))
                         {
                             m_waitResultCapture = 1;
                         }
@@ -1865,12 +1866,16 @@ public class Game : MonoBehaviour
 
                                 handleFixing(m_aiChosedMove.m_to.x, m_aiChosedMove.m_to.y);
 
-                                // The warrior's extra capture is only attempted here, and setHint
-                                // is given whatever position comes back.
-                                Position target = captureOneAround(captureList, captureBeforeTP);
+                                // The warrior's extra capture is only attempted here, after a
+                                // capture, as for a human warrior; a guessed teleporter exit may
+                                // take nothing.
+                                Position target = captureList.Count > 0 ? captureOneAround(captureList, captureBeforeTP) : new Position();
 
                                 m_board.setUseSkill(m_aiChosedMove.m_to, true);
-                                m_board.setHint(target, true);
+                                if (!target.isNone())
+                                {
+                                    m_board.setHint(target, true);
+                                }
 
                                 if (isOnFixingTile(m_aiChosedMove.m_to.x, m_aiChosedMove.m_to.y, m_currentPlayer))
                                 {

@@ -23,7 +23,8 @@ public class HeroMenuMultiplayer : MonoBehaviour
     }
 
     /// <summary>
-    /// At launch player 1 has no hero yet (Skill.count), so the picks start on the first heroes.
+    /// At launch player 1 has no hero yet (Skill.count), so the picks start on the first heroes;
+    /// player 1's campaign hero may equal player 2's pick, which then moves to the next hero.
     /// </summary>
     public void initialize()
     {
@@ -35,7 +36,7 @@ public class HeroMenuMultiplayer : MonoBehaviour
             m_app.setPlayer1Hero(0);
         }
 
-        if ((int)parameters.m_player_2_hero >= c_heroCount)
+        if ((int)parameters.m_player_2_hero >= c_heroCount || parameters.m_player_2_hero == parameters.m_player_1_hero)
         {
             m_app.setPlayer2Hero(((int)parameters.m_player_1_hero + 1) % c_heroCount);
         }

@@ -106,6 +106,9 @@ public class MultiplayerTests
         Assert.Contains("windows: mainMenu", play.look());
         play.run("press Main_multiPlayer");
         Assert.Contains("windows: multiConfig", play.look());
+        // A match count chosen and backed out of is not saved with the next save.
+        play.run("press MultiUI_configLevelCountButtonClick 3", "press back", "press back", "slide music 0.5", "press Main_multiPlayer");
+        Assert.Contains("windows: multiConfig", play.look());
     }
 
     [Fact]
@@ -146,6 +149,12 @@ public class MultiplayerTests
         var boards = play.app.m_datas.m_multiLevels.Take(39).ToArray();
         Assert.Equal(39, boards.Distinct().Count());
         Assert.DoesNotContain(boards, b => play.app.m_boardInfos[b].name.EndsWith("_intro"));
+        // A robot player back from the campaign does not meet robot, player 2's first pick.
+        play = new Play();
+        play.run("press setPlayer1Hero 2", "press continueWithHero", "wait 1");
+        play = play.restart();
+        play.run("press Main_singlePlayer", "press back", "press Main_multiPlayer", "press MultiUI_configLevelCountButtonClick 1");
+        Assert.Contains("picks: player 1 robot_hero, player 2 ninja_hero", play.look());
     }
 
     [Theory]

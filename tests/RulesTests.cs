@@ -80,6 +80,17 @@ public class RulesTests
         play.run("wait 10");
         Assert.Equal(Game.State.results, play.game.m_state);
         Assert.Equal(6, play.game.getCharacterCount(0));
+        // Player 1 can still move, if only by the ninja's long jump to 6,1: the empty tiles are its.
+        play = Play.onBoard(p =>
+        {
+            p.app.setPlayer1Hero(3);
+            p.app.m_gameParameters.m_singlePlayer = false;
+        }, "nxxxxxxn", "xxxxxxxx", "xxxxxxxx", "x2xxxxxx", "xxxxxxxx", "xxxxxxxx", "x1_2xx__", "nxxxxxxx");
+        play.run("wait 2");
+        play.game.getPlayer(0).setSkillLoading(Player.skillLoadedValue);
+        move(play, 1, 1, 2, 1);
+        play.run("wait 10");
+        Assert.Equal(Player.player_1, play.game.getCharacter(6, 1));
     }
 
     [Theory]
@@ -122,6 +133,25 @@ public class RulesTests
         move(play, 1, 1, 2, 1);
         play.run("wait 6");
         Assert.False(play.game.getPlayer(1).isSkillLoaded());
+    }
+
+    [Fact]
+    public void AWarriorAIWhoseGuessedTeleporterExitTakesNothingStillEndsItsTurn()
+    {
+        // Not knowing the pairs, the AI hopes that 2,2 leads next to player 1's pawns at the top;
+        // it leads to 5,2.
+        var play = Play.onBoard(p =>
+        {
+            p.app.setPlayer1Hero(3);
+            p.app.setPlayer2Hero(0);
+            p.app.m_gameParameters.m_difficulty = 9;
+        }, "xxxxxxxx", "x___11_x", "x_t_1t_x", "x______x", "x______x", "x_t__t_x", "x2____1x", "xxxxxxxx");
+        play.run("wait 2");
+        play.game.getPlayer(1).setSkillLoading(Player.skillLoadedValue);
+        move(play, 6, 1, 5, 1);
+        play.run("wait 6");
+        Assert.Empty(UnityEngine.EngineHost.exceptions);
+        Assert.Equal(1, play.game.getCurrentPlayer().m_ID + 1);
     }
 
     [Fact]
