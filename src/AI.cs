@@ -945,7 +945,7 @@ public class AI {
 						
 						bool fixing = handleFixing(teleportTile.x, teleportTile.y, bufferPath);
 						
-						int playerID = bufferPath.m_board[teleportTile.y, teleportTile.x];
+						int playerID = Player.toPlayerID(bufferPath.m_board[teleportTile.y, teleportTile.x]);
 						if(fixing){
 							bufferPath.increaseScore(playerID, SCORE_MOVE_BONUS_FIX, 0);
 						}

@@ -133,6 +133,12 @@ public class RulesTests
         move(play, 1, 1, 2, 1);
         play.run("wait 6");
         Assert.False(play.game.getPlayer(1).isSkillLoaded());
+        // A clone onto the teleporter comes out on the fixing tile 6,5 (a clone and a fix: 1 + 4),
+        // rather than taking 3,3 (2).
+        play = match(true, 9, "xxxxxxxx", "x______x", "x____tfx", "x______x", "x__1___x", "x______x", "x2t____x", "xxxxxxxx");
+        move(play, 3, 3, 3, 4);
+        play.run("wait 6");
+        Assert.Equal(Player.player_2_fixed, play.game.getCharacter(6, 5));
     }
 
     [Fact]
