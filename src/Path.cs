@@ -28,8 +28,8 @@ public class Path
     public bool m_isDeadPath = false;
 
     /// <summary>
-    /// Scores are counted from cells holding 0 or 1, and 5 or 6 folded as addCharacter folds them;
-    /// fixed and neutral pieces are not counted here.
+    /// Scores are counted from cells holding 0 or 1, and 5 or 6 folded to 0 or 1 as addCharacter and
+    /// removeCharacter fold them; fixed pieces and plain neutral pawns are not counted here.
     /// </summary>
     public Path(int[,] board, int[,] specialTiles, int[,] tpExits, int tpKnownExits)
     {
