@@ -1869,7 +1869,7 @@ public class Game : MonoBehaviour
                                 // The warrior's extra capture is only attempted here, after a
                                 // capture, as for a human warrior; a guessed teleporter exit may
                                 // take nothing.
-                                Position target = captureList.Count > 0 ? captureOneAround(captureList, captureBeforeTP) : new Position();
+                                Position target = captureList.Count > 0 ? captureOneAround(captureList, captureBeforeTP) : new Position(-1, -1);
 
                                 m_board.setUseSkill(m_aiChosedMove.m_to, true);
                                 if (!target.isNone())
