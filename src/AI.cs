@@ -76,7 +76,7 @@ public class AI {
 		m_board = board;
 		m_possiblePaths = new List<Path>();
 
-		m_tpExits = new int[8, 8];
+		m_tpExits = new int[BOARD_SIZE, BOARD_SIZE];
 		m_tpKnownExits = 0;
 
 		m_random = random;
@@ -323,8 +323,8 @@ public class AI {
 		m_root.setSkillLoading(PLAYER_1, m_game.getPlayer(PLAYER_1).getSkillLoading());
 		m_root.setSkillLoading(PLAYER_2, m_game.getPlayer(PLAYER_2).getSkillLoading());
 		// Adds the fixed pieces to whatever the Path constructor computed from the board.
-		m_root.m_scores[0] += p1Score;
-		m_root.m_scores[1] += p2Score;
+		m_root.m_scores[PLAYER_1] += p1Score;
+		m_root.m_scores[PLAYER_2] += p2Score;
 		ms_pathCount = 0;
 		
 		if(!m_abort){

@@ -197,9 +197,9 @@ public class ApplicationManager : MonoBehaviour {
       m_buttons[i].onClick.AddListener(Audio_buttonSound);
     }
 
-    // An unset language equals the enum default. The system language is used then, and anything
+    // An unset language is Language.none. The system language is used then, and anything
     // other than French falls back to English.
-    if (m_datas.m_language == default(Language)) {
+    if (m_datas.m_language == Language.none) {
       switch (Application.systemLanguage) {
       case SystemLanguage.French:
         m_datas.m_language = Language.French;
@@ -942,7 +942,7 @@ public class ApplicationManager : MonoBehaviour {
     m_gameParameters.m_player_1_hero = (Skill)heroIndex;
     m_gameParameters.m_player_1_skill = (Skill)heroIndex;
     if (m_gameParameters.m_player_1_hero == m_gameParameters.m_player_2_hero) {
-      setPlayer2Hero((heroIndex + 1) % 4);
+      setPlayer2Hero((heroIndex + 1) % (int)Skill.neutral);
     }
   }
 
@@ -954,7 +954,7 @@ public class ApplicationManager : MonoBehaviour {
   public void setPlayer2Hero(int heroIndex) {
     m_gameParameters.m_player_2_hero = (Skill)heroIndex;
     if (m_gameParameters.m_player_2_hero == m_gameParameters.m_player_1_hero) {
-      setPlayer1Hero((heroIndex + 1) % 4);
+      setPlayer1Hero((heroIndex + 1) % (int)Skill.neutral);
     }
   }
 
@@ -1146,8 +1146,8 @@ public class ApplicationManager : MonoBehaviour {
   public void continueWithHero() {
     m_datas.m_selectedHero = m_selectedHero;
     bool[] posibility = new bool[(int)Skill.neutral];
-    posibility[(int)m_datas.m_selectedHero] = true;
-    for (int i = 0; i < 3; ++i) {
+    posibility[m_datas.m_selectedHero] = true;
+    for (int i = 0; i < Map.c_universeCount; ++i) {
       int index = Random.Range(0, posibility.Length);
       while (posibility[index]) {
         index = Random.Range(0, posibility.Length);
@@ -1196,8 +1196,8 @@ public class ApplicationManager : MonoBehaviour {
   /// width needs only 6, so height wins at 7.
   /// </summary>
   public void setupOrthographicSize() {
-    int boardWidth = 8;
-    int boardHeight = 8;
+    int boardWidth = Board.c_width;
+    int boardHeight = Board.c_height;
     float tileHeight = 1f;
     float heroBarBottom = 5.0f;
 
@@ -1342,10 +1342,10 @@ public class ApplicationManager : MonoBehaviour {
 
         // A non-zero startEnemy on the next board marks the start of a new world. The portal
         // animation replaces the unlock tip for it.
-        if (((int)(m_boardInfos[levelIndex + 1].startEnemy)) != 0) {
+        if (m_boardInfos[levelIndex + 1].startEnemy != Enemy.none) {
           // World index assumes three equal-sized worlds. With 30 levels, each world holds 10, so
           // winning level 12 gives 12 / 10 = 1.
-          int boardIndex = levelIndex / (m_datas.m_unlockedLevels.Length / 3);
+          int boardIndex = levelIndex / (m_datas.m_unlockedLevels.Length / Map.c_universeCount);
           m_showTip = false;
 
           showMapMenu(false);

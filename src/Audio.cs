@@ -17,7 +17,7 @@ public class RaceClips
 
 public class Audio : MonoBehaviour
 {
-    public RaceClips[]          m_raceClips         = new RaceClips[4];
+    public RaceClips[]          m_raceClips         = new RaceClips[(int)Skill.neutral];
 
 
     public AudioClip            m_menu_track_1      = null;

@@ -291,11 +291,11 @@ public class Board : MonoBehaviour {
                     } else {
                         int characterType = m_game.getCharacter(j, i);
                         // It is a free tile and if it is a ground tile
-                        if (characterType == 7 && groundComponent != null) {
+                        if (characterType == Player.none && groundComponent != null) {
                             if (getTile(j, i) == Tile.fixing_p1) {
-                                characterType = 0;
+                                characterType = Player.player_1;
                             } else if (getTile(j, i) == Tile.fixing_p2) {
-                                characterType = 1;
+                                characterType = Player.player_2;
                             }
                             groundComponent.setOwner(m_game.getPlayerHero(characterType), 0.0f);
                         }
@@ -332,7 +332,7 @@ public class Board : MonoBehaviour {
             // if some characters are dying at the same time
             for (int i = 0; i < c_height; ++i) {
                 for (int j = 0; j < c_width; ++j) {
-                    if (m_game.getCharacter(j, i) != 7) {
+                    if (m_game.getCharacter(j, i) != Player.none) {
                         Teleporter teleporterComponent = m_teleporterComponents[i, j];
 
                         if (teleporterComponent != null) {
@@ -500,14 +500,14 @@ public class Board : MonoBehaviour {
     /// </summary>
     public Tile incrementTileType(int x, int y) {
         int next = (int)m_board[y * c_width + x] + 1;
-        next %= 12;
+        next %= (int)Tile.count;
         m_board[y * c_width + x] = ((Tile)next);
         return m_board[y * c_width + x];
     }
     public Tile decrementTileType(int x, int y) {
         int next = (int)m_board[y * c_width + x] - 1;
         if (next < 0) {
-            next = 11;
+            next = (int)Tile.count - 1;
         }
         m_board[y * c_width + x] = ((Tile)next);
         return m_board[y * c_width + x];
@@ -563,7 +563,7 @@ public class Board : MonoBehaviour {
     /// bounds first.
     /// </summary>
     public bool isFreeTile(int x, int y) {
-        return isInBoard(x, y) && !(getTile(x, y) == Tile.obstacle);
+        return isInBoard(x, y) && getTile(x, y) != Tile.obstacle;
     }
 
     public void addObstacle(int x, int y) {
@@ -785,14 +785,13 @@ public class Board : MonoBehaviour {
         Tile tile = getTile(x, y);
         int characterType = m_game.getCharacter(x, y);
         // A character is fixed only on its own player's fixing tile.
-        fixedByTile = (tile == Tile.fixing_p1 && characterType == 0) || (tile == Tile.fixing_p2 && characterType == 1);
+        fixedByTile = (tile == Tile.fixing_p1 && characterType == Player.player_1) || (tile == Tile.fixing_p2 && characterType == Player.player_2);
         return fixedByTile;
     }
 
     public bool isFixingFreeTile(int x, int y) {
         Tile tile = getTile(x, y);
-        // The value 0 is the enum's first member, which the switch in initialize treats as ground.
-        bool freeTile = ((int)tile == 0 || tile == Tile.neutral || tile == Tile.player_1 || tile == Tile.player_2);
+        bool freeTile = (tile == Tile.ground || tile == Tile.neutral || tile == Tile.player_1 || tile == Tile.player_2);
         return freeTile;
     }
 

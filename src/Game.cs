@@ -49,7 +49,7 @@ public class Game : MonoBehaviour
     public Pattern m_priestCapture = new Pattern();
 
     [HideInInspector]
-    public int[] m_fillOrder = new int[64];
+    public int[] m_fillOrder = new int[Board.c_width * Board.c_height];
 
     public VictoryDefeat m_defeat;
     public VictoryDefeat m_victory;
@@ -135,15 +135,15 @@ public class Game : MonoBehaviour
 
     public void initialize(GameParameters parameters)
     {
-        // Board cells are indexed [y, x]. Code 7 is an empty cell. Players are 0 and 1, 2 is
+        // Board cells are indexed [y, x]. Player.none (7) is an empty cell. Players are 0 and 1, 2 is
         // neutral, 3 + id is fixed and 5 + id is neutral-owned.
-        m_characters = new int[8, 8];
+        m_characters = new int[Board.c_height, Board.c_width];
 
-        for (int y = 0; y < 8; y++)
+        for (int y = 0; y < Board.c_height; y++)
         {
-            for (int x = 0; x < 8; x++)
+            for (int x = 0; x < Board.c_width; x++)
             {
-                m_characters[y, x] = 7;
+                m_characters[y, x] = Player.none;
             }
         }
 
@@ -420,7 +420,7 @@ public class Game : MonoBehaviour
 
     public void removeCharacter(int x, int y)
     {
-        m_characters[y, x] = 7;
+        m_characters[y, x] = Player.none;
         m_board.clearCharacter(x, y);
     }
 
@@ -677,12 +677,12 @@ public class Game : MonoBehaviour
 
                         m_neutralPositions = new List<Position>();
 
-                        for (int y = 0; y < 8; y++)
+                        for (int y = 0; y < Board.c_height; y++)
                         {
-                            for (int x = 0; x < 8; x++)
+                            for (int x = 0; x < Board.c_width; x++)
                             {
                                 // Codes 5 and 6 mark neutral pawns owned by players 0 and 1.
-                                if (getCharacter(x, y) - 5 == neutralID) // When neutral, 5 + playerID
+                                if (getCharacter(x, y) - Player.player_1_neutral == neutralID) // When neutral, 5 + playerID
                                 {
                                     m_neutralPositions.Add(new Position(x, y));
                                 }
@@ -812,11 +812,11 @@ public class Game : MonoBehaviour
                     // to 15.
                     if (m_waitResultAlarm.isFinished())
                     {
-                        for (int y = 0; y < 8; ++y)
+                        for (int y = 0; y < Board.c_height; ++y)
                         {
-                            for (int x = 0; x < 8; ++x)
+                            for (int x = 0; x < Board.c_width; ++x)
                             {
-                                if (m_fillOrder[y * 8 + x] == m_currentWaitResultDisplay)
+                                if (m_fillOrder[y * Board.c_width + x] == m_currentWaitResultDisplay)
                                 {
                                     if (m_board.isFreeTile(x, y))
                                     {
@@ -826,7 +826,7 @@ public class Game : MonoBehaviour
 
                                         // Empty cells go to the owner of a player fixing tile
                                         // there. Otherwise they go to the side picked above.
-                                        if (characterType == 7)
+                                        if (characterType == Player.none)
                                         {
                                             if (tile == Tile.fixing_p1)
                                             {
@@ -844,10 +844,10 @@ public class Game : MonoBehaviour
                                                 m_board.appear(x, y, m_waitResultCapture, 0f);
                                             }
                                         }
-                                        else if (characterType == 2) // neutral
+                                        else if (characterType == Player.neutral) // neutral
                                         {
                                             addCharacter(x, y, m_waitResultCapture);
-                                            m_board.capture(x, y, 2, m_waitResultCapture, 0f);
+                                            m_board.capture(x, y, Player.neutral, m_waitResultCapture, 0f);
                                         }
                                     }
                                 }
@@ -1031,7 +1031,7 @@ public class Game : MonoBehaviour
                     int nextX = position.x + action.m_xOffset;
                     int nextY = position.y + action.m_yOffset;
 
-                    if (m_board.isFreeTile(nextX, nextY) && m_characters[nextY, nextX] == 7)
+                    if (m_board.isFreeTile(nextX, nextY) && m_characters[nextY, nextX] == Player.none)
                     {
                         action.m_visual.gameObject.SetActive(true);
                         action.m_visual.transform.position = m_board.getTilePosition(nextX, nextY) + new Vector3(0.0f, 0.0f, -1.0f);
@@ -1145,7 +1145,7 @@ public class Game : MonoBehaviour
             {
                 Position touchPosition = getTouchCoordinates();
 
-                if (m_board.isFreeTile(touchPosition.x, touchPosition.y) && m_characters[touchPosition.y, touchPosition.x] == 7)
+                if (m_board.isFreeTile(touchPosition.x, touchPosition.y) && m_characters[touchPosition.y, touchPosition.x] == Player.none)
                 {
                     int xDiff = touchPosition.x - m_selected.x;
                     int yDiff = touchPosition.y - m_selected.y;
@@ -1329,7 +1329,7 @@ public class Game : MonoBehaviour
                 {
                     Position touchPosition = getTouchCoordinates();
 
-                    if (m_board.isFreeTile(touchPosition.x, touchPosition.y) && m_characters[touchPosition.y, touchPosition.x] == 7)
+                    if (m_board.isFreeTile(touchPosition.x, touchPosition.y) && m_characters[touchPosition.y, touchPosition.x] == Player.none)
                     {
                         int xDiff = touchPosition.x - m_selected.x;
                         int yDiff = touchPosition.y - m_selected.y;
@@ -1427,7 +1427,7 @@ public class Game : MonoBehaviour
             {
                 Position touchPosition = getTouchCoordinates();
 
-                if (m_board.isFreeTile(touchPosition.x, touchPosition.y) && m_characters[touchPosition.y, touchPosition.x] == 7)
+                if (m_board.isFreeTile(touchPosition.x, touchPosition.y) && m_characters[touchPosition.y, touchPosition.x] == Player.none)
                 {
                     int xDiff = touchPosition.x - m_selected.x;
                     int yDiff = touchPosition.y - m_selected.y;
@@ -1565,7 +1565,7 @@ public class Game : MonoBehaviour
             {
                 Position touchPosition = getTouchCoordinates();
 
-                if (m_board.isFreeTile(touchPosition.x, touchPosition.y) && m_characters[touchPosition.y, touchPosition.x] == 7)
+                if (m_board.isFreeTile(touchPosition.x, touchPosition.y) && m_characters[touchPosition.y, touchPosition.x] == Player.none)
                 {
                     int xDiff = touchPosition.x - m_selected.x;
                     int yDiff = touchPosition.y - m_selected.y;
@@ -2032,7 +2032,7 @@ public class Game : MonoBehaviour
             to_y = y + selectedAction.m_yOffset;
 
             if (!m_board.isFreeTile(to_x, to_y) || 
-                getCharacter(to_x, to_y) != 7 ||
+                getCharacter(to_x, to_y) != Player.none ||
                 m_board.isFixingTile(to_x, to_y) || 
                 m_board.isSpecialTile(to_x, to_y))
             {
@@ -2044,9 +2044,9 @@ public class Game : MonoBehaviour
         if (selectedAction != null)
         {
             int characterType = getCharacter(x, y);
-            // Neutral-owned codes are 5 + owner, so subtracting 5 gives the owner whose captures
-            // this move earns.
-            int playerID = characterType - 5;
+            // Neutral-owned codes are Player.player_1_neutral + owner, so subtracting it gives the
+            // owner whose captures this move earns.
+            int playerID = characterType - Player.player_1_neutral;
 
             removeCharacter(x, y);
             m_board.neutralDisappear(x, y, playerID);
@@ -2056,7 +2056,7 @@ public class Game : MonoBehaviour
             m_board.neutralAppear(to_x, to_y, playerID, 0.5f);
 
             int capture = captureAdjacent(to_x, to_y, 0.5f).Count;
-            addCapture(characterType - 5, capture, to_x, to_y);
+            addCapture(playerID, capture, to_x, to_y);
 
             Audio.play(Audio.getRandomClip(Skill.neutral, RaceClipCategory.Pawn_move));
         }
@@ -2100,7 +2100,7 @@ public class Game : MonoBehaviour
 
                 if (m_board.isInBoard(capture_x, capture_y))
                 {
-                    if (m_characters[capture_y, capture_x] == (currentPlayerID + 1) % 2 || m_characters[capture_y, capture_x] == 2)
+                    if (m_characters[capture_y, capture_x] == (currentPlayerID + 1) % 2 || m_characters[capture_y, capture_x] == Player.neutral)
                     {
                         if (!m_board.isFixedByTile(capture_x, capture_y))
                         {
@@ -2127,11 +2127,11 @@ public class Game : MonoBehaviour
 
             m_board.capture(capture_x, capture_y, m_characters[capture_y, capture_x], currentPlayerID, delay);
 
-            if (m_characters[capture_y, capture_x] == 2)
+            if (m_characters[capture_y, capture_x] == Player.neutral)
             {
                 // A captured neutral becomes neutral-owned (5 + playerID), not a plain pawn. The
                 // neutral phase then moves it on the owner's behalf.
-                m_characters[capture_y, capture_x] = 5 + currentPlayerID;
+                m_characters[capture_y, capture_x] = Player.player_1_neutral + currentPlayerID;
                 player.m_neutralCaptured = true;
             }
             else
@@ -2175,7 +2175,7 @@ public class Game : MonoBehaviour
 
                     if (m_board.isInBoard(capture_x, capture_y))
                     {
-                        if (m_characters[capture_y, capture_x] == (playerID + 1) % 2  || m_characters[capture_y, capture_x] == 2)
+                        if (m_characters[capture_y, capture_x] == (playerID + 1) % 2  || m_characters[capture_y, capture_x] == Player.neutral)
                         {
                             if (!m_board.isFixedByTile(capture_x, capture_y))
                             {
@@ -2217,9 +2217,9 @@ public class Game : MonoBehaviour
             m_board.capture(position, m_characters[position.y, position.x], playerID, delay);
             addCapture(playerID, 1, position.x, position.y, delay);
 
-            if (m_characters[position.y, position.x] == 2)
+            if (m_characters[position.y, position.x] == Player.neutral)
             {
-                m_characters[position.y, position.x] = 5 + playerID;
+                m_characters[position.y, position.x] = Player.player_1_neutral + playerID;
 
                 Player player = getPlayer(m_currentPlayer);
                 player.m_neutralCaptured = true;
@@ -2248,7 +2248,7 @@ public class Game : MonoBehaviour
         {
             m_board.activateFixing(x, y, m_characters[y, x]);
             m_board.enterFixing(x, y, m_characters[y, x]);
-            m_characters[y, x] += 3;
+            m_characters[y, x] += Player.player_1_fixed;
 
             Audio.play(Audio.get().m_fixing);
         }
@@ -2271,7 +2271,7 @@ public class Game : MonoBehaviour
         {
             Position teleporterExit = m_board.getTeleporterExit(x, y);
 
-            if (!teleporterExit.isNone() && m_characters[teleporterExit.y, teleporterExit.x] == 7)
+            if (!teleporterExit.isNone() && m_characters[teleporterExit.y, teleporterExit.x] == Player.none)
             {
                 // The direction is clamped to -1..1, so a two-tile jump still nudges only one tile
                 // past the exit. For example, a jump from (2,2) to (4,3) gives a step of (+1,+1).
@@ -2286,7 +2286,7 @@ public class Game : MonoBehaviour
                 Position teleportFinalPosition = teleporterExit;
 
                 // If the step-out tile is blocked, the pawn stays on the exit tile itself.
-                if (m_board.isFreeTile(nextExitX, nextExitY) && m_characters[nextExitY, nextExitX] == 7)
+                if (m_board.isFreeTile(nextExitX, nextExitY) && m_characters[nextExitY, nextExitX] == Player.none)
                 {
                     teleportFinalPosition = new Position(teleporterExit.x + xDir, teleporterExit.y + yDir);
                     Tile nextExitTile = m_board.getTile(teleportFinalPosition.x, teleportFinalPosition.y);
@@ -2358,7 +2358,7 @@ public class Game : MonoBehaviour
             ai.m_tpKnownExits++;
 
             // When exactly one pair is still unknown, it can be deduced. The count is bumped, and
-            // every pair gets a value of 6 + pair index.
+            // every pair gets a value of Tile.tp_1 + pair index.
             if (m_board.m_teleporters.Count / 2 == ai.m_tpKnownExits + 1)
             {
                 ai.m_tpKnownExits++;
@@ -2369,8 +2369,8 @@ public class Game : MonoBehaviour
                 {
                     // This assumes getAllTeleporters lists the two ends of each pair next to each
                     // other, so index i and i+1 form a pair.
-                    ai.m_tpExits[teleportersList[i].y, teleportersList[i].x] = 6 + i / 2;
-                    ai.m_tpExits[teleportersList[i+1].y, teleportersList[i+1].x] = 6 + i / 2;
+                    ai.m_tpExits[teleportersList[i].y, teleportersList[i].x] = (int)Tile.tp_1 + i / 2;
+                    ai.m_tpExits[teleportersList[i+1].y, teleportersList[i+1].x] = (int)Tile.tp_1 + i / 2;
                 }
             }
         }
@@ -2460,9 +2460,9 @@ public class Game : MonoBehaviour
     {
         bool outOfMoves = true;
 
-        for (int i = 0; outOfMoves && i < 8; i++)
+        for (int i = 0; outOfMoves && i < Board.c_height; i++)
         {
-            for (int j = 0; outOfMoves && j < 8; j++)
+            for (int j = 0; outOfMoves && j < Board.c_width; j++)
             {
                 int characterType = m_characters[i, j];
 
@@ -2497,7 +2497,7 @@ public class Game : MonoBehaviour
                 int nextX = x + ac.m_xOffset;
                 int nextY = y + ac.m_yOffset;
 
-                if (ac.isAMove() && m_board.isFreeTile(nextX, nextY) && m_characters[nextY, nextX] == 7)
+                if (ac.isAMove() && m_board.isFreeTile(nextX, nextY) && m_characters[nextY, nextX] == Player.none)
                 {
                     canMove = true;
                     break;
@@ -2514,7 +2514,7 @@ public class Game : MonoBehaviour
                     int nextX = x + ac.m_xOffset;
                     int nextY = y + ac.m_yOffset;
 
-                    if (ac.isAMove() && m_board.isFreeTile(nextX, nextY) && m_characters[nextY, nextX] == 7)
+                    if (ac.isAMove() && m_board.isFreeTile(nextX, nextY) && m_characters[nextY, nextX] == Player.none)
                     {
                         canMove = true;
                         break;
@@ -2541,7 +2541,7 @@ public class Game : MonoBehaviour
             int nextY = y + ac.m_yOffset;
 
             if (ac.isAMove() && m_board.isFreeTile(nextX, nextY) && 
-                m_characters[nextY, nextX] == 7 && 
+                m_characters[nextY, nextX] == Player.none && 
                 !m_board.isSpecialTile(nextX, nextY))
             {
                 return true;
@@ -2570,7 +2570,7 @@ public class Game : MonoBehaviour
 
                 if (m_board.isInBoard(capture_x, capture_y))
                 {
-                    if (m_characters[capture_y, capture_x] == (playerID + 1) % 2 || m_characters[capture_y, capture_x] == 2)
+                    if (m_characters[capture_y, capture_x] == (playerID + 1) % 2 || m_characters[capture_y, capture_x] == Player.neutral)
                     {
                         if (!m_board.isFixedByTile(capture_x, capture_y))
                         {
@@ -2589,11 +2589,11 @@ public class Game : MonoBehaviour
     {
         bool freeTileFound = false;
 
-        for (int i = 0; !freeTileFound && i < 8; i++)
+        for (int i = 0; !freeTileFound && i < Board.c_height; i++)
         {
-            for (int j = 0; !freeTileFound && j < 8; j++)
+            for (int j = 0; !freeTileFound && j < Board.c_width; j++)
             {
-                if (m_board.isFreeTile(j, i) && getCharacter(j, i) == 7)
+                if (m_board.isFreeTile(j, i) && getCharacter(j, i) == Player.none)
                 {
                     freeTileFound = true;
                 }
@@ -2611,9 +2611,9 @@ public class Game : MonoBehaviour
     {
         List<Position> playable = new List<Position>();
 
-        for (int i = 0; i < 8; i++)
+        for (int i = 0; i < Board.c_height; i++)
         {
-            for (int j = 0; j < 8; j++)
+            for (int j = 0; j < Board.c_width; j++)
             {
                 if (m_characters[i, j] == playerID && canMove(playerID, j, i, withSkill))
                 {
@@ -2662,15 +2662,15 @@ public class Game : MonoBehaviour
         Skill ID = Skill.count;
 
         // The player field
-        if (playerID == 0 || playerID == 1)
+        if (playerID == Player.player_1 || playerID == Player.player_2)
         {
             ID = getPlayer(playerID).m_hero;
         }
-        else if (playerID == 5 || playerID == 6)
+        else if (playerID == Player.player_1_neutral || playerID == Player.player_2_neutral)
         {
-            ID = getPlayer(playerID - 5).m_hero;
+            ID = getPlayer(playerID - Player.player_1_neutral).m_hero;
         }
-        else if (playerID == 2)
+        else if (playerID == Player.neutral)
         {
             ID = Skill.neutral;
         }
@@ -2683,15 +2683,15 @@ public class Game : MonoBehaviour
         Skill ID = Skill.count;
 
         // The player field
-        if (playerID == 0 || playerID == 1)
+        if (playerID == Player.player_1 || playerID == Player.player_2)
         {
             ID = getPlayer(playerID).m_skill;
         }
-        else if (playerID == 5 || playerID == 6)
+        else if (playerID == Player.player_1_neutral || playerID == Player.player_2_neutral)
         {
-            ID = getPlayer(playerID - 5).m_skill;
+            ID = getPlayer(playerID - Player.player_1_neutral).m_skill;
         }
-        else if (playerID == 2)
+        else if (playerID == Player.neutral)
         {
             ID = Skill.neutral;
         }
@@ -2746,11 +2746,11 @@ public class Game : MonoBehaviour
     public int getCharacterCount(int playerID)
     {
         int charCount = 0;
-        int fixingPlayerID = 3 + playerID;
+        int fixingPlayerID = Player.player_1_fixed + playerID;
 
-        for (int y = 0; y < 8; y++)
+        for (int y = 0; y < Board.c_height; y++)
         {
-            for (int x = 0; x < 8; x++)
+            for (int x = 0; x < Board.c_width; x++)
             {
                 if (m_characters[y, x] == playerID || m_characters[y, x] == fixingPlayerID)
                 {

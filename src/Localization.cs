@@ -6,7 +6,7 @@ public class Localization : MonoBehaviour
     /// Must equal the number of LineID values; each index is converted to its enum name to find the
     /// matching key.
     /// </summary>
-    private const int lineCount = 126;
+    private const int lineCount = (int)LineID.count;
 
     public static Language ms_language = Language.English;
     public static string[] ms_lines = null;

@@ -274,7 +274,7 @@ public class Map : MonoBehaviour
 
         // With 45 levels this is 15, and * 2 is 30: the first level of the second and third
         // universe. A portal plays "unlocked" once the level beyond it is unlocked.
-        int universeTransitionIndex = m_app.m_datas.m_unlockedLevels.Length / 3;
+        int universeTransitionIndex = m_app.m_datas.m_unlockedLevels.Length / c_universeCount;
 
         if (m_app.m_datas.m_unlockedLevels[universeTransitionIndex] && m_transitions[0].activeInHierarchy)
         {

@@ -133,8 +133,7 @@ public class Path
         }
 
         m_scores[id]--;
-        // 7 marks the cell as empty, matching Player.none.
-        m_board[y, x] = 7;
+        m_board[y, x] = Player.none;
     }
 
     /// <summary>
@@ -183,11 +182,11 @@ public class Path
     }
 
     /// <summary>
-    /// 10 charge points make a skill usable, the same threshold as Player.skillLoadedValue.
+    /// Player.skillLoadedValue charge points make a skill usable.
     /// </summary>
     public bool isSkillLoaded(int player)
     {
-        return m_skillLoading[player] >= 10;
+        return m_skillLoading[player] >= Player.skillLoadedValue;
     }
 
     public int getOtherScoreSum(int player)
@@ -228,8 +227,8 @@ public class Path
     /// </summary>
     public bool isFixingTile(int x, int y)
     {
-        bool isFixingTile = m_specialTiles[y, x] == 10 ||
-                            m_specialTiles[y, x] == 11;
+        bool isFixingTile = m_specialTiles[y, x] == (int)Tile.fixing_p1 ||
+                            m_specialTiles[y, x] == (int)Tile.fixing_p2;
                             
         return isFixingTile;
     }

@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class PersistentData
 {
-    public int[] m_enemies = new int[3];                // Hero of each universe, -1 until drawn
+    public int[] m_enemies = new int[Map.c_universeCount]; // Hero of each universe, -1 until drawn
     public bool[] m_unlockedLevels = new bool[0];
     public bool m_removeAdPurchased;
 
