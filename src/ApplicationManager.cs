@@ -385,9 +385,7 @@ public class ApplicationManager : MonoBehaviour {
   }
 
   public bool Main_optionMenuActiveInHierarchy() {
-    bool retValue = false;
-
-    retValue = m_optionMenu.activeInHierarchy;
+    bool retValue = m_optionMenu.activeInHierarchy;
 
     return (retValue);
   }
@@ -835,7 +833,7 @@ public class ApplicationManager : MonoBehaviour {
     for (int i = 0; i < m_datas.m_multiLevelCount;) {
       int boardIndex = Random.Range(0, m_mapComponent.getLevelCount());
       int j = 0;
-      for (; j < i && m_datas.m_multiLevels[j] != boardIndex; ++j) {};
+      for (; j < i && m_datas.m_multiLevels[j] != boardIndex; ++j) {}
 
       if (j == i) {
         string boardName = m_boardInfos[boardIndex].name;
@@ -1026,8 +1024,7 @@ public class ApplicationManager : MonoBehaviour {
         }
       }
     }
-    BoardFile boardFile = null;
-    boardFile = Board.loadBoard(m_gameParameters.m_board, null);
+    BoardFile boardFile = Board.loadBoard(m_gameParameters.m_board, null);
 
     // Tutorials keep the opponent chosen in startTutorial. Campaign levels take the enemy saved
     // for the slot resolved in setLevel.
@@ -1781,8 +1778,7 @@ public class ApplicationManager : MonoBehaviour {
   }
 
   public bool Map_hasWindowOpened() {
-    // Non-short-circuit OR, so both states are always read.
-    bool retValue = m_boardTip.activeInHierarchy |
+    bool retValue = m_boardTip.activeInHierarchy ||
                     m_mapHero.activeInHierarchy;
     return retValue;
   }

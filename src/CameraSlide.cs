@@ -299,9 +299,8 @@ public class CameraSlide : MonoBehaviour {
 	/// px times the meters per pixel.
 	/// </summary>
 	public float screenPixelsToScreenMeters( float pixelX ){
-		float x = 0;
 		pixelX -= Screen.width * 0.5f;
-		x = ( pixelX  ) * m_pixelsToMeters;
+		float x = pixelX * m_pixelsToMeters;
 		return x;
 	}
 

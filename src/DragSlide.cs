@@ -317,7 +317,7 @@ public class DragSlide : MonoBehaviour
 				// toward the target.
 				m_dragVelocity = Vector2.zero;
 				m_reduceDragVelocity = Vector2.zero;
-				tempVec = (Vector3)Vector2.SmoothDamp(tempVec, m_snapTarget, ref m_snapVelocity, 0.25f);
+				tempVec = Vector2.SmoothDamp(tempVec, m_snapTarget, ref m_snapVelocity, 0.25f);
 			}
 			
 			if (!m_touching && !m_snapping)

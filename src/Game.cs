@@ -119,7 +119,7 @@ public class Game : MonoBehaviour
 
         for (int i = 0; i < 6; i++)
         {
-            GameObject obj = Instantiate(m_captureIndicatorPrefab) as GameObject;
+            GameObject obj = Instantiate(m_captureIndicatorPrefab);
             obj.transform.parent = transform;
             obj.GetComponent<Renderer>().sortingOrder = 100;
             m_captureIndicators[i] = obj.GetComponent<CaptureIndicator>();
@@ -129,7 +129,7 @@ public class Game : MonoBehaviour
 
         m_turnFeedbackComponent = m_turnFeedback.GetComponent<TurnFeedback>();
         // The prefab field is replaced by its instance, so Start must run only once.
-        m_selectedFeedback = Instantiate(m_selectedFeedback) as GameObject;
+        m_selectedFeedback = Instantiate(m_selectedFeedback);
         m_selectedFeedback.transform.parent = transform;
     }
 
@@ -798,7 +798,7 @@ public class Game : MonoBehaviour
                             m_defeat.show(Localization.getLine(LineID.ResultMenu_defeat));
                             Audio.play(Audio.get().m_defeat);
                         }
-                        else if (result > 0)
+                        else
                         {
                             m_victory.show(Localization.getLine(LineID.ResultMenu_victory));
                             Audio.play(Audio.get().m_victory);
@@ -896,7 +896,7 @@ public class Game : MonoBehaviour
                             {
                                 m_defeat.gameObject.SetActive(false);
                             }
-                            else if (result > 0)
+                            else
                             {
                                 m_victory.gameObject.SetActive(false);
 
@@ -1033,14 +1033,14 @@ public class Game : MonoBehaviour
 
                     if (m_board.isFreeTile(nextX, nextY) && m_characters[nextY, nextX] == Player.none)
                     {
-                        action.m_visual.gameObject.SetActive(true);
+                        action.m_visual.SetActive(true);
                         action.m_visual.transform.position = m_board.getTilePosition(nextX, nextY) + new Vector3(0.0f, 0.0f, -1.0f);
                         action.setSpecial(isSpecial);
                         action.m_spriteRenderer.sortingOrder = 75 - nextY * 10;
 	                }
                     else
                     {
-                        action.m_visual.gameObject.SetActive(false);
+                        action.m_visual.SetActive(false);
                     }
                 }
             }
@@ -1613,9 +1613,7 @@ public class Game : MonoBehaviour
                                     {
                                         player.useSkill();
 
-                                        int capture = 0;
-                                        
-                                        capture = captureAdjacent(m_robotFirstClone).Count;
+                                        int capture = captureAdjacent(m_robotFirstClone).Count;
                                         addCapture(m_currentPlayer, capture, m_robotFirstClone.x, m_robotFirstClone.y);
 
                                         int secondCapture = captureAdjacent(touchPosition).Count;
@@ -2087,7 +2085,6 @@ public class Game : MonoBehaviour
         }
         
         List<Position> capturable = new List<Position>(8);
-        int count = 0;
 
         for (int i = 0; i < pattern.m_actions.Length; i++)
         {
@@ -2111,7 +2108,7 @@ public class Game : MonoBehaviour
             }
         }
 
-        count = capturable.Count;
+        int count = capturable.Count;
 
         // The neutral-captured flag is set on the current player, even when the capturing pawn
         // belongs to the other side.

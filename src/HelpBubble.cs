@@ -87,7 +87,7 @@ public class HelpBubble : MonoBehaviour {
         // match a stale press.
         if (!m_app.Map_hasWindowOpened() && m_app.m_mapComponent.acceptsInput() && InputManager.getTouchCount() > 0) {
             InputManager.Touch touch = InputManager.getTouch(0);
-            Vector2 pos = (Vector2)ApplicationManager.get().getCamera().ScreenToWorldPoint((Vector3)touch.position);
+            Vector2 pos = ApplicationManager.get().getCamera().ScreenToWorldPoint(touch.position);
 
             if (touch.phase == TouchPhase.Began) {
                 m_touchStartPosition = pos;

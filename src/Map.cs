@@ -385,11 +385,9 @@ public class Map : MonoBehaviour
 
     public GameObject getButton(int globalIndex)
     {
-        GameObject levelButton = null;
-
         LevelIndex index = globalIndexToLevelIndex(globalIndex);
 
-        levelButton = m_universes[m_app.m_datas.m_enemies[index.enemy]].m_levelButtons[index.level];
+        GameObject levelButton = m_universes[m_app.m_datas.m_enemies[index.enemy]].m_levelButtons[index.level];
 
         return levelButton;
     }

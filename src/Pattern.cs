@@ -16,7 +16,7 @@ public class Pattern
 			switch(m_actions[i].m_type)
 			{
 			case ActionType.clone:
-				m_actions[i].m_visual = Object.Instantiate(clonePrefab) as GameObject;
+				m_actions[i].m_visual = Object.Instantiate(clonePrefab);
 				m_actions[i].m_visual.transform.parent = parent;
 				m_actions[i].m_special = specialClone;
 				
@@ -27,7 +27,7 @@ public class Pattern
 				m_actions[i].m_visual.SetActive(false);
 				break;
 			case ActionType.teleport:
-				m_actions[i].m_visual = Object.Instantiate(teleportPrefab) as GameObject;
+				m_actions[i].m_visual = Object.Instantiate(teleportPrefab);
 				m_actions[i].m_visual.transform.parent = parent;
 				m_actions[i].m_special = specialTeleport;
 				

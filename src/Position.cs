@@ -29,9 +29,7 @@ public struct Position
 	
 	public bool equals(int x, int y)
 	{
-		bool isTrue;
-		
-		isTrue = (this.x == x && this.y == y);
+		bool isTrue = (this.x == x && this.y == y);
 		
 		return (isTrue);
 	}

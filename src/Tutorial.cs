@@ -112,7 +112,7 @@ public class Tutorial
             position = m_board.getTilePosition(arrow.position);
         }
 
-        if (step.arrows[index].reduceYOffset)
+        if (arrow.reduceYOffset)
         {
             position.y = position.y - 0.5f;
         }
