@@ -150,25 +150,25 @@ public class AI {
 		
 		for(int i = 0; i < start.m_paths.Count; i++){
 			Path buff = start.m_paths[i];
-			int x = buff.getScore(PLAYER_2) - m_root.getScore(PLAYER_2);
-			if(x > MAX_SCORE_GAP - 1){
-				x = MAX_SCORE_GAP - 1;
+			int gain = buff.getScore(PLAYER_2) - m_root.getScore(PLAYER_2);
+			if(gain > MAX_SCORE_GAP - 1){
+				gain = MAX_SCORE_GAP - 1;
 			}
-			if(x > 0){
-				allPaths[x - 1].Add(buff);
+			if(gain > 0){
+				allPaths[gain - 1].Add(buff);
 			}
 		}
 		
 		
-		float worldProbability = (float)m_random.NextDouble();
+		float draw = (float)m_random.NextDouble();
 		// Example: a target of 8 with a draw of 0.7 gives 9 (0.5 <= 0.7 < 0.8125).
 		int finalScore = m_targetCapture;
 		if(!m_fixedTargetCapture){
-			if(worldProbability < m_moveProbability[0]){
+			if(draw < m_moveProbability[0]){
 				finalScore = m_targetCapture;
-			} else if(worldProbability < m_moveProbability[0] + m_moveProbability[1]){
+			} else if(draw < m_moveProbability[0] + m_moveProbability[1]){
 				finalScore = m_targetCapture + 1;
-			} else if(worldProbability < m_moveProbability[0] + m_moveProbability[1] + m_moveProbability[2]){
+			} else if(draw < m_moveProbability[0] + m_moveProbability[1] + m_moveProbability[2]){
 				finalScore = m_targetCapture + 2;
 			} else {
 				finalScore = m_targetCapture + 3;
@@ -682,13 +682,13 @@ public class AI {
 	}
 	
 	private bool isFixedByTile(Path path, int x, int y){
-		bool @fixed = false;
+		bool isFixed = false;
 		Tile t = (Tile)path.m_specialTiles[y, x];
 		int occupiedBy = path.m_board[y, x];
 		
-		@fixed = (t == Tile.fixing_p1 && occupiedBy == PLAYER_1) || (t == Tile.fixing_p2 && occupiedBy == PLAYER_2);
+		isFixed = (t == Tile.fixing_p1 && occupiedBy == PLAYER_1) || (t == Tile.fixing_p2 && occupiedBy == PLAYER_2);
 		
-		return @fixed;
+		return isFixed;
 	}
 	
 	/// <summary>
@@ -996,9 +996,9 @@ public class AI {
 		
 		if (ms_premutationLevel == valueCount)
 		{
-			int[] b = new int[valueCount];
-			values.CopyTo(b, 0);
-			permutations.Add(b);
+			int[] copy = new int[valueCount];
+			values.CopyTo(copy, 0);
+			permutations.Add(copy);
 			
 		}
 		else
@@ -1060,8 +1060,8 @@ public class AI {
 					int pathCount = bufferPaths.Count;
 					for(int k = 0; k < pathCount; k++){
 						Path bufferPath = bufferPaths[k];
-						for(int y = 0; y < actions.Length; y++){
-							Action act = actions[y];
+						for(int a = 0; a < actions.Length; a++){
+							Action act = actions[a];
 							if(act.m_type == ActionType.teleport){
 								int bufX = posX + act.m_xOffset;
 								int bufY = posY + act.m_yOffset;

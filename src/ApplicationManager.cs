@@ -1142,15 +1142,15 @@ public class ApplicationManager : MonoBehaviour {
   /// </summary>
   public void continueWithHero() {
     m_datas.m_selectedHero = m_selectedHero;
-    bool[] posibility = new bool[(int)Skill.neutral];
-    posibility[m_datas.m_selectedHero] = true;
+    bool[] takenHeroes = new bool[(int)Skill.neutral];
+    takenHeroes[m_datas.m_selectedHero] = true;
     for (int i = 0; i < Map.c_universeCount; ++i) {
-      int index = Random.Range(0, posibility.Length);
-      while (posibility[index]) {
-        index = Random.Range(0, posibility.Length);
+      int index = Random.Range(0, takenHeroes.Length);
+      while (takenHeroes[index]) {
+        index = Random.Range(0, takenHeroes.Length);
       }
       m_datas.m_enemies[i] = index;
-      posibility[index] = true;
+      takenHeroes[index] = true;
     }
     m_gameParameters.m_isBasicsTutorial = false;
     m_gameParameters.m_isSkillTutorial = false;
@@ -1342,11 +1342,11 @@ public class ApplicationManager : MonoBehaviour {
         if (m_boardInfos[levelIndex + 1].startEnemy != Enemy.none) {
           // World index assumes three equal-sized worlds. With 30 levels, each world holds 10, so
           // winning level 12 gives 12 / 10 = 1.
-          int boardIndex = levelIndex / (m_datas.m_unlockedLevels.Length / Map.c_universeCount);
+          int worldIndex = levelIndex / (m_datas.m_unlockedLevels.Length / Map.c_universeCount);
           m_showTip = false;
 
           showMapMenu(false);
-          m_mapComponent.showPortal(boardIndex, 2.25f);
+          m_mapComponent.showPortal(worldIndex, 2.25f);
           // The alarms are timed against the portal. The unlock sound plays at 2.25 s, the slide
           // to the new level at 9 s, and map dragging stays paused until 11.5 s, so the slide does
           // not fight the user.

@@ -26,14 +26,14 @@ public class BeamRipple : MonoBehaviour
     void Start()
     {
         // Example: m_duration 2 gives age offsets 0, 0.667 and 1.333.
-        float o = m_duration / 3.0f;
+        float offset = m_duration / 3.0f;
 
         m_ripple_1.start(m_duration);
         m_ripple_2.start(m_duration);
         // Set after start, because start resets the age to zero.
-        m_ripple_2.m_age = o;
+        m_ripple_2.m_age = offset;
         m_ripple_3.start(m_duration);
-        m_ripple_3.m_age = o * 2.0f;
+        m_ripple_3.m_age = offset * 2.0f;
     }
 
     public void setVisible(bool visible)

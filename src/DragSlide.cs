@@ -38,8 +38,8 @@ public class DragSlide : MonoBehaviour
 	protected Vector2[] m_snapPositions;
 	protected Vector2 m_snapAdvance = Vector2.zero;
 	
-	protected float m_xSpacing;
-	protected float m_ySpacing;
+	protected float m_xHalfSpacing;
+	protected float m_yHalfSpacing;
 	
 	protected bool m_snapping;
 	protected Vector2 m_snapTarget;
@@ -110,10 +110,9 @@ public class DragSlide : MonoBehaviour
 		float xSpacing = (m_halfLimits.x * 2) / (m_snapCountX - 1);
 		float ySpacing = (m_halfLimits.y * 2) / (m_snapCountY - 1);
 		
-		// Half the spacing is kept; it scales m_snapAdvance when a release throws the snap
-		// forward, and it sets the search radius.
-		m_xSpacing = xSpacing * 0.5f;
-		m_ySpacing = ySpacing * 0.5f;
+		// Half the spacing is kept; it scales m_snapAdvance when a release throws the snap forward.
+		m_xHalfSpacing = xSpacing * 0.5f;
+		m_yHalfSpacing = ySpacing * 0.5f;
 		
 		float y = -m_halfLimits.y;
 		for (int i = 0; i < m_snapCountY; ++i)
@@ -162,14 +161,14 @@ public class DragSlide : MonoBehaviour
 		else
 		{
 			// If our alarm is set make sure it's finished
-			bool velocityPaused = true;
+			bool pauseFinished = true;
 			
 			// An inactive pause alarm never blocks input; an active one blocks it until it
 			// finishes.
 			if (m_dragPauseAlarm.m_isActive)
-				velocityPaused = m_dragPauseAlarm.isFinished();
+				pauseFinished = m_dragPauseAlarm.isFinished();
 			
-			if (velocityPaused && !m_noInput)
+			if (pauseFinished && !m_noInput)
 			{
 				Vector2 lockMask = new Vector2(1.0f, 1.0f);
 				
@@ -282,7 +281,7 @@ public class DragSlide : MonoBehaviour
 				{
 					// The release direction pushes the lookup point ahead: with half-spacing 1 and
 					// m_snapAdvance (2,0), a rightward flick looks 2 units further right.
-					Vector2 advancement = new Vector2(m_xSpacing * m_snapAdvance.x, m_ySpacing * m_snapAdvance.y);
+					Vector2 advancement = new Vector2(m_xHalfSpacing * m_snapAdvance.x, m_yHalfSpacing * m_snapAdvance.y);
 					Vector2 targetAdvancement = Vector2.Scale(m_dragVelocity.normalized, advancement);
 					
 					m_snapTarget = m_snapPositions[0];

@@ -1537,18 +1537,18 @@ public class Game : MonoBehaviour
 
         if (!m_selected.isNone())
         {
-            Pattern normal = m_move;
+            Pattern pattern = m_move;
 
             if (player.getUseSkill())
             {
-                normal = m_cloneOnly;
+                pattern = m_cloneOnly;
 
-                displayActionPattern(normal, m_selected, true, true);
+                displayActionPattern(pattern, m_selected, true, true);
                 m_board.setUseSkill(m_selected, true);
             }
             else
             {
-                displayActionPattern(normal, m_selected);
+                displayActionPattern(pattern, m_selected);
                 m_board.setUseSkill(m_selected, false);
 
                 // Turning the skill off between the two taps removes the pending first clone.
@@ -1572,9 +1572,9 @@ public class Game : MonoBehaviour
 
                     if (xDiff != 0 || yDiff != 0)
                     {
-                        if ((Mathf.Abs(xDiff) <= normal.m_radius && Mathf.Abs(yDiff) <= normal.m_radius))
+                        if ((Mathf.Abs(xDiff) <= pattern.m_radius && Mathf.Abs(yDiff) <= pattern.m_radius))
                         {
-                            Action action = normal.getAction(xDiff, yDiff);
+                            Action action = pattern.getAction(xDiff, yDiff);
 
                             if (action.isAMove())
                             {
@@ -2396,8 +2396,8 @@ public class Game : MonoBehaviour
         m_cloneOnly.hideVisuals(true);
         m_turnStart = true;
 
-        Player neutralPlayer = getPlayer(m_currentPlayer);
-        neutralPlayer.m_neutralCaptured = false;
+        Player currentPlayer = getPlayer(m_currentPlayer);
+        currentPlayer.m_neutralCaptured = false;
 
         // Both players are swapped here, so the neutral phase that follows uses m_otherPlayer for
         // the side that just moved.
@@ -2558,12 +2558,12 @@ public class Game : MonoBehaviour
 
         for (int j = 0; j < m_capture.m_actions.Length; j++)
         {
-            Action capturePattern = m_capture.m_actions[j];
+            Action captureAction = m_capture.m_actions[j];
 
-            if (capturePattern.m_type == ActionType.capture)
+            if (captureAction.m_type == ActionType.capture)
             {
-                int capture_x = x + capturePattern.m_xOffset;
-                int capture_y = y + capturePattern.m_yOffset;
+                int capture_x = x + captureAction.m_xOffset;
+                int capture_y = y + captureAction.m_yOffset;
 
                 if (m_board.isInBoard(capture_x, capture_y))
                 {
@@ -2656,44 +2656,42 @@ public class Game : MonoBehaviour
     /// </summary>
     public Skill getPlayerHero(int playerID)
     {
-        Skill ID = Skill.count;
+        Skill hero = Skill.count;
 
-        // The player field
         if (playerID == Player.player_1 || playerID == Player.player_2)
         {
-            ID = getPlayer(playerID).m_hero;
+            hero = getPlayer(playerID).m_hero;
         }
         else if (playerID == Player.player_1_neutral || playerID == Player.player_2_neutral)
         {
-            ID = getPlayer(playerID - Player.player_1_neutral).m_hero;
+            hero = getPlayer(playerID - Player.player_1_neutral).m_hero;
         }
         else if (playerID == Player.neutral)
         {
-            ID = Skill.neutral;
+            hero = Skill.neutral;
         }
 
-        return ID;
+        return hero;
     }
 
     public Skill getPlayerSkill(int playerID)
     {
-        Skill ID = Skill.count;
+        Skill skill = Skill.count;
 
-        // The player field
         if (playerID == Player.player_1 || playerID == Player.player_2)
         {
-            ID = getPlayer(playerID).m_skill;
+            skill = getPlayer(playerID).m_skill;
         }
         else if (playerID == Player.player_1_neutral || playerID == Player.player_2_neutral)
         {
-            ID = getPlayer(playerID - Player.player_1_neutral).m_skill;
+            skill = getPlayer(playerID - Player.player_1_neutral).m_skill;
         }
         else if (playerID == Player.neutral)
         {
-            ID = Skill.neutral;
+            skill = Skill.neutral;
         }
 
-        return ID;
+        return skill;
     }
     
     public Tutorial getTutorial()

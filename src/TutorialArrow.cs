@@ -22,10 +22,10 @@ public class TutorialArrow : MonoBehaviour
     /// </summary>
     public void initialize()
     {
-        var contentWith = 2f * ApplicationManager.ms_metersToPixels;
-        m_scaleFactor = Mathf.Max(1f, contentWith / 120f);
+        var contentWidth = 2f * ApplicationManager.ms_metersToPixels;
+        m_scaleFactor = Mathf.Max(1f, contentWidth / 120f);
 
-        m_content.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, contentWith);
+        m_content.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, contentWidth);
 
         m_arrow.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, 24f * m_scaleFactor);
         m_arrow.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, 24f * m_scaleFactor);
