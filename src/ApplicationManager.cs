@@ -776,8 +776,7 @@ public class ApplicationManager : MonoBehaviour {
 
   /// <summary>
   /// Skill.count means no opponent was chosen yet. A random pick can still equal player 1, so the
-  /// second check moves it to the next hero. Example: both are 2, so the opponent becomes 3, and 3
-  /// becomes 0 with four heroes.
+  /// second check moves it to the next hero. Example: both are 2, so the opponent becomes 3.
   /// </summary>
   public void startTutorial() {
     if (m_gameParameters.m_player_2_hero == Skill.count
@@ -814,7 +813,7 @@ public class ApplicationManager : MonoBehaviour {
     m_gameParameters.m_singlePlayer = false;
     m_gameParameters.m_isBasicsTutorial = false;
     m_gameParameters.m_isSkillTutorial = false;
-    m_gameParameters.m_difficulty = 1;         //hard ai
+    m_gameParameters.m_difficulty = 1;         //easy ai
     m_gameParameters.m_boardIndex = m_datas.m_multiLevels[m_datas.m_multiCurrentLevel];
     m_gameParameters.m_board = m_boardInfos[m_gameParameters.m_boardIndex].name;
     m_gameParameters.m_boardFile = Board.loadBoard(m_gameParameters.m_board, null);
@@ -858,7 +857,7 @@ public class ApplicationManager : MonoBehaviour {
 
   public void Multi_continue() {
     m_datas.load();
-    // Players alternate who starts each match of a series. If the series started with player 1
+    // Players alternate who starts each match of a series. If the series started with player 2
     // (value 1) and this is match index 2, then (1 + 2) % 2 = 1, the same as the first match;
     // match index 1 gives 0.
     m_gameParameters.m_startingPlayer = (StartingPlayer)((m_datas.m_multiStartingPlayer + m_datas.m_multiCurrentLevel) % 2);
@@ -1340,8 +1339,8 @@ public class ApplicationManager : MonoBehaviour {
         // A non-zero startEnemy on the next board marks the start of a new world. The portal
         // animation replaces the unlock tip for it.
         if (m_boardInfos[levelIndex + 1].startEnemy != Enemy.none) {
-          // World index assumes three equal-sized worlds. With 30 levels, each world holds 10, so
-          // winning level 12 gives 12 / 10 = 1.
+          // World index assumes three equal-sized worlds. With 45 levels, each world holds 15, so
+          // winning level 17 gives 17 / 15 = 1.
           int worldIndex = levelIndex / (m_datas.m_unlockedLevels.Length / Map.c_universeCount);
           m_showTip = false;
 

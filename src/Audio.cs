@@ -68,8 +68,7 @@ public class Audio : MonoBehaviour
     public static void          setMusicVolume(float volume)
     {
         ms_instance.m_musicVolume = volume;
-        // While a fade runs or has finished, Update owns the current track's volume and will apply
-        // m_musicVolume itself, so the volume is only set directly when no fade has started.
+        // While a fade runs, Update applies m_musicVolume to the current track itself.
         if (!ms_instance.m_fadeAlarm.isRunning() && !ms_instance.m_fadeAlarm.isFinished())
         {
             if (ms_instance.m_currentTrack != null)
@@ -83,8 +82,8 @@ public class Audio : MonoBehaviour
         for (int i = 0; i < ms_instance.m_sources.Count; ++i)
         {
             var source = ms_instance.m_sources[i];
-            // Only the looping music sources are skipped. Effects already playing keep the volume
-            // scale passed to play and are reset to the plain effect volume.
+            // Looping sources are skipped. Effects already playing lose the volume scale passed to
+            // play and are reset to the plain effect volume.
             if (!source.loop)
                 source.volume = ms_instance.m_sfxVolume;
         }
@@ -103,8 +102,7 @@ public class Audio : MonoBehaviour
         }
         else if (m_fadeAlarm.isFinished())
         {
-            // The finished branch keeps running every frame after a fade ends, so a volume change
-            // is picked up here.
+            // Runs once, on the first frame after the fade ends.
             m_previousTrack.Stop();
             m_currentTrack.volume = m_musicVolume;
         }

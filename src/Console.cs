@@ -12,7 +12,7 @@ public class Console : MonoBehaviour {
     public static bool display = false;
 
     /// <summary>
-    /// Reuses an existing "DebugHelper" object, clearing its text, before creating a new one.
+    /// Reuses an existing "DebugHelper" object, clearing its text, instead of creating a new one.
     /// </summary>
     [Conditional("TEMPORAL_DEBUG")]
     public static void create()

@@ -97,7 +97,7 @@ public class Game : MonoBehaviour
 
     Alarm m_victoryDefeatDelay = new Alarm();
 
-    // Neutral france
+    // Neutral play
     bool m_neutralStarted = false;
     float m_neutralWaitAge = 0f;
     List<Position> m_neutralPositions;

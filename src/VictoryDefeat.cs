@@ -48,8 +48,8 @@ public class VictoryDefeat : MonoBehaviour
 
     public void show(string text)
     {
-        // Offsets 1 and -1 start the textures scrolled out. After 0.5 s they slide to 0 over 0.16
-        // s.
+        // Offsets 1 and -1 start the textures scrolled out. After 0.5 s they slide to 0 over
+        // 0.16 s.
         m_top.mainTextureOffset = new Vector2(0, 1);
         m_bottom.mainTextureOffset = new Vector2(0, -1);
 
