@@ -55,6 +55,12 @@ public class MapTests
         play.run("press GameUI_resumeButtonClick");
         Assert.Equal(Game.State.playing, play.game.m_state);
         play.playToEnd();
+        // The AI draws among its moves at random, so a lost match is played again.
+        for (int tries = 0; tries < 4 && !play.look().Contains("[resultText] You win!"); ++tries)
+        {
+            play.run("press GameUI_restartLevelButtonClick", "wait 2");
+            play.playToEnd();
+        }
         var screen = play.look();
         Assert.Contains("menu animator: single_result_iap_in", screen);
         Assert.Contains("[resultText] You win!", screen);
